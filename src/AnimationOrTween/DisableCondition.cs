@@ -1,0 +1,12 @@
+namespace AnimationOrTween
+{
+	public enum DisableCondition
+	{
+		/// <summary>
+		/// Values line up with Direction: -1 reverse, 1 forward, 0 neither.
+		/// </summary>
+		DisableAfterReverse = -1,
+		DoNotDisable = 0,
+		DisableAfterForward = 1
+	}
+}

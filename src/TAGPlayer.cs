@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component identifying the player object.
+/// </summary>
+public class TAGPlayer : MonoBehaviour 
+{
+}

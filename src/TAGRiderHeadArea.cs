@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker for the rider's head hit area.
+/// </summary>
+public class TAGRiderHeadArea : TAGRiderPart
+{
+}
