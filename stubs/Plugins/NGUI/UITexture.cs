@@ -1,0 +1,13 @@
+// Stand-in for NGUI: UITexture, a widget that shows a whole texture.
+using UnityEngine;
+
+public class UITexture : UIBasicSprite
+{
+	[SerializeField] private Texture mTexture;
+
+	public Texture mainTexture
+	{
+		get { return mTexture; }
+		set { mTexture = value; }
+	}
+}
