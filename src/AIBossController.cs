@@ -225,13 +225,13 @@ public class AIBossController : MonoBehaviour {
         if(selectWeapon != null) {
             if (isMelee) {
                 aiBikeController.IsDroppableExplosiveWeaponSelected = false;
-                actor.UnchangingElements.myWeaponSelectScript.ChangeCurrentWeaponSelected((int)WeaponSelectScript.WeaponClasses.Melee, selectWeapon);
+                actor.UnchangingElements.myWeaponSelectScript.ChangeCurrentWeaponSelected((int)WeaponBase.WeaponHUDInventoryLocation.SLOT_ZERO, selectWeapon);
             } else {
                 // Hardcoded condition 
                 if (name == "PipeBomb_ForBoss") {
                     aiBikeController.IsDroppableExplosiveWeaponSelected = true;
                 }
-                actor.UnchangingElements.myWeaponSelectScript.ChangeCurrentWeaponSelected((int)WeaponSelectScript.WeaponClasses.Ranged, selectWeapon);
+                actor.UnchangingElements.myWeaponSelectScript.ChangeCurrentWeaponSelected((int)WeaponBase.WeaponHUDInventoryLocation.SLOT_ONE, selectWeapon);
             }
         }
     }

@@ -82,7 +82,7 @@ public class AIGrenadeCombatComtroller : AICombatControllerBase {
     }
 
     public void AttemptToThrowGrenade(Transform target) {
-        if (associatedActor.currentCapabilityState != Actor.EnumActorPossibleCapabilities.Weapons_Okay || currentThrowableWeaponState != EnumThrowableWeaponState.Ready_To_Warming) {
+        if (associatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL || currentThrowableWeaponState != EnumThrowableWeaponState.Ready_To_Warming) {
             return;
         }
 

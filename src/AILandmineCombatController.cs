@@ -73,7 +73,7 @@ public class AILandmineCombatController : AICombatControllerBase {
     public void AttemptToThrowGrenade(Transform target) {
         // Unlike grenades, there is no state check. The distance and cooldown tests in Update are
         // the only gating.
-        if (associatedActor.currentCapabilityState != Actor.EnumActorPossibleCapabilities.Weapons_Okay) {
+        if (associatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL) {
             return;
         }
 

@@ -71,7 +71,7 @@ public class AIPipeBombCombatController : AICombatControllerBase {
 
     public void AttemptToDropPipe(Bike target) {
         //If this AI shouldn't be throwing grenades anymore... 
-        if (associatedActor.currentCapabilityState != Actor.EnumActorPossibleCapabilities.Weapons_Okay || FireRound <= 0) {
+        if (associatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL || FireRound <= 0) {
             return;
         } else if (currentDroppableWeaponState != EnumFuseDroppableWeaponState.READY_TO_LIGHT_FUSE) {
             return;

@@ -163,7 +163,7 @@ public class AIProjectileWeaponCombatController : AICombatControllerBase
 			return;
 		}
 
-		if ( associatedActor.currentCapabilityState == CapabilityState.WeaponHeld )
+		if ( associatedActor.currentCapabilityState == Actor.CapabilityState.NORMAL )
 		{
 			// Targets are re-checked only once per TimeBetweenAutoTargetChecks, and the last
 			// choice is kept in between.

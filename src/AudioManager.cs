@@ -124,7 +124,7 @@ public class AudioManager : SessionManagerBase<AudioManager>
             }
             else if( missionRoadSequenceReference.roadMapType == RoadMapType.Urban )
             {
-                if( missionRoadSequenceReference.lightType == LightType.Day )
+                if( missionRoadSequenceReference.lightType == RoadLightType.Day )
                 {
                     FadeOutCurrentSongToSwitchToNewOne( urbanDaySceneMusicClip );
                 }

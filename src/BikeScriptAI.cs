@@ -110,7 +110,7 @@ public class BikeScriptAI : MonoBehaviour {
 		ApplyAngularDragAroundYAxis();
 		// Only these two states allow driving and steering. Any other state frees every rigidbody
 		// constraint instead.
-		if(	associatedBike.AssociatedActor.currentCapabilityState == Actor.CapabilityState.UNHINDERED ||
+		if(	associatedBike.AssociatedActor.currentCapabilityState == Actor.CapabilityState.NORMAL ||
 			 associatedBike.AssociatedActor.currentCapabilityState == Actor.CapabilityState.STUNNED_CANT_ATTACK_AND_AI_CANT_DEFLECT )
 		{
 

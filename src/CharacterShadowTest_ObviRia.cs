@@ -124,7 +124,7 @@ static string projectorMatNoFallOffString =
 	public Projector mShowProjector;  
 	public Transform mShowProjectorTrans;  
 	public LayerMask shadowCasterLayer = (LayerMask) 0 ;  
-	public LayerMask shadowReceiverLayer = (LayerMask) - 1 ;  
+	public LayerMask shadowReceiverLayer = (LayerMask)(-1) ;  
 	private float num = 2.5f;
 
 	public Transform parentTransform;  

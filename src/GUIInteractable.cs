@@ -319,7 +319,7 @@ public class GUIInteractable : MonoBehaviour
 
         if (knownSelectionHighlight != null)
         {
-            knownSelectionHighlight.GoToState(isSelected ? GUIAnimator.State.PlayForward : GUIAnimator.State.PlayBackwards, true, !this.isActiveAndEnabled, 0f);
+            knownSelectionHighlight.GoToState(isSelected ? GUIAnimator.State.Show : GUIAnimator.State.Hide, true, !this.isActiveAndEnabled, 0f);
         }
 
         if (this.onSelect != null)
@@ -334,7 +334,7 @@ public class GUIInteractable : MonoBehaviour
 
         for (int i2 = 0; i2 < this.guiStatefulObjects.Length; i2++)
         {
-            this.guiStatefulObjects[i2].GoToState(isSelected ? GUIState.Highlighted : GUIState.Normal);
+            this.guiStatefulObjects[i2].GoToState(isSelected ? GUIState.Selected : GUIState.Normal);
         }
 
         this.UpdateNGUIButtonState();
@@ -368,7 +368,7 @@ public class GUIInteractable : MonoBehaviour
                 this.statefulObjects[i].SendMessage("OnPress", isPressed, SendMessageOptions.DontRequireReceiver);
             }
 
-            GUIState foundStatefulGUIState = isPressed ? GUIState.Pressed : (this.playerStates[playerIndex].isSelected ? GUIState.Highlighted : GUIState.Normal);
+            GUIState foundStatefulGUIState = isPressed ? GUIState.Pressed : (this.playerStates[playerIndex].isSelected ? GUIState.Selected : GUIState.Normal);
             for (int i2 = 0; i2 < this.guiStatefulObjects.Length; i2++)
             {
                 this.guiStatefulObjects[i2].GoToState(foundStatefulGUIState);

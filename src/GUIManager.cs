@@ -317,7 +317,7 @@ public class GUIManager : SessionManagerBase<GUIManager>
         this.guiAudioListener.enabled = true;
         if (SceneExtensions.IsCurrent(RRScene.OpeningSplash))
         {
-            this.SplashScreenControl.gameObject.SetActive(true);
+            this.splashScreenControl.gameObject.SetActive(true);
         }
     }
 
@@ -357,7 +357,7 @@ public class GUIManager : SessionManagerBase<GUIManager>
             {
                 this.obfuscator.alpha = newAlpha;
             }, new float?(0.5f));
-        if (!this.SplashScreenControl.gameObject.activeInHierarchy)
+        if (!this.splashScreenControl.gameObject.activeInHierarchy)
         {
             this.obfuscator.alpha = 0f;
         }

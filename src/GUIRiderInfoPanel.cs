@@ -125,7 +125,7 @@ public class GUIRiderInfoPanel : MonoBehaviour
                                         Manager<ImpactEffectsManager>.Instance.CreateUpgradeEffect(GUIManager.BikeSelectionMenu.playerRegion.sharedState.selectionWheel.SelectedRiderInstance.transform.position-Vector3.up*1.5f,Quaternion.Euler(-90f,0f,0f));
                                         // The event label uses a one-based level. Going from rank
                                         // 0 to 1 logs "Name_2".
-                                        FlurryAnalysis.Instance.UpgradeRiderAttackEvent(string.Format("{0}_{1}",riderAttributes.Name,toRank+1));
+                                        MSingleton<FlurryAnalysis>.Instance.UpgradeRiderAttackEvent(string.Format("{0}_{1}",riderAttributes.Name,toRank+1));
                                         GUIManager.Poptips.ShowTips("-"+reqPrice,this.statDisplay.upgradeButton.transform.position);
                                     }  
                                     else
@@ -156,7 +156,7 @@ public class GUIRiderInfoPanel : MonoBehaviour
                                         UpdateDisplay(riderAttributes);
 
                                         Manager<ImpactEffectsManager>.Instance.CreateUpgradeEffect(GUIManager.BikeSelectionMenu.playerRegion.sharedState.selectionWheel.SelectedRiderInstance.transform.position-Vector3.up*1.5f,Quaternion.Euler(-90f,0f,0f));
-                                        FlurryAnalysis.Instance.UpgradeRiderHpEvent(string.Format("{0}_{1}",riderAttributes.Name,toRank+1));
+                                        MSingleton<FlurryAnalysis>.Instance.UpgradeRiderHpEvent(string.Format("{0}_{1}",riderAttributes.Name,toRank+1));
                                         GUIManager.Poptips.ShowTips("-"+reqPrice,this.statDisplay.upgradeButton.transform.position);
                                     }  
                                     else

@@ -32,7 +32,7 @@ public class GUISelectionItem : MonoBehaviour {
                 && name=="Pipe")
             {
                 itemButton.IsInteractive=false;
-                FlurryAnalysis.Instance.TutorialShowEvent(8);
+                MSingleton<FlurryAnalysis>.Instance.TutorialShowEvent(8);
                 GUIManager.BikeSelectionMenu.tutorialIcon.DOMove(
                     GUIManager.BikeSelectionMenu.playerRegion.sharedState.buyButton.transform.position
                     -Manager<GUIManager>.Instance.transform.localScale.x*Vector3.up*GUIManager.BikeSelectionMenu.button_ForToturial.height/4f,

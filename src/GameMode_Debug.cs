@@ -108,7 +108,7 @@ public class GameMode_Debug : GameMode
 				string currentScene = SceneExtensions.GetCurrentName();
 				// Reloading calls back into this method, and after the reload no mission has been
 				// loaded yet, so the second pass takes the else branch.
-				Manager<Overseer>.Instance.GoToSceneSync(currentScene, withAction: EnterMissionSelection);
+				Manager<Overseer>.Instance.GoToSceneSync(currentScene, onSceneLoaded: EnterMissionSelection);
 			}
 			else EnterGameplayFromMissionSelect();
 		}
@@ -131,7 +131,7 @@ public class GameMode_Debug : GameMode
 
 		var playerActorPrefab = Manager<Overseer>.Instance.GeneralData.PlayerActorPrefab;
 
-		CreateDebugPlayer(playerActorPrefab, out player);
+		CreateDebugPlayer(playerActorPrefab, ref player);
 		// The level wraps whatever scene is open when the playthrough starts, so TargetScene
 		// follows the scene the tester launched from.
 		currentLevel = new Level(SceneExtensions.GetCurrent(), Mission.Group.NULL);

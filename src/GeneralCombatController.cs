@@ -134,7 +134,7 @@ public class GeneralCombatController : MonoBehaviour
                     if (associatedActor.IsPlayer)
                     {
                         Debug.Log("todo toturial");
-                        if (associatedActor.UnchangingElements.myMeleeCombatScript.currentAttackSide == MeleeCombatScript.AttackSide.Left)
+                        if (associatedActor.UnchangingElements.myMeleeCombatScript.currentAttackSide == MeleeCombatScript.AttackSide.LEFT)
                         {
                             associatedActor.RiderAnim.AttackDeflectedLeftSide();
                         }
@@ -365,7 +365,7 @@ public class GeneralCombatController : MonoBehaviour
             {
                 if (!opponentAHT.AssociatedActor.IsPlayer && !opponentAHT.AssociatedActor.actorAISettings.isBoss)
                 {
-                    if (opponentAHT.AssociatedActor.currentCapabilityState != Actor.CapabilityState.Ready)
+                    if (opponentAHT.AssociatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL)
                         return false;
 
                     bool opponentHasMeleeWeaponSelected = opponentAHT.AssociatedActor.RRAIBikeController.IsMeleeWeaponSelected && opponentAHT.AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected != null;

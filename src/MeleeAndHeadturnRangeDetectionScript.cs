@@ -149,7 +149,7 @@ public class MeleeAndHeadturnRangeDetectionScript : MonoBehaviour
 		}
 
 		//if we are currently attacking or kicking or deflecting, back out of this method until we are finished
-		if (meleeCombatScript.currentlyPerformingMeleeWeaponAttack || meleeCombatScript.currentlyKicking || meleeCombatScript.CurrentlyDeflecting || associatedActor.currentCapabilityState != Actor.CapabilityState.Ready)
+		if (meleeCombatScript.currentlyPerformingMeleeWeaponAttack || meleeCombatScript.currentlyKicking || meleeCombatScript.CurrentlyDeflecting || associatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL)
 			return;
 		
 		momentOfMostRecentAttack = Time.time;

@@ -341,7 +341,7 @@ public class MeleeCombatScript : MonoBehaviour {
 	private void AttemptToExecuteMeleeAttack(AttackSide newAttackSide)
 	{
 		if(!AssociatedActor.RRBike.IsKnockedOffBike &&
-			AssociatedActor.currentCapabilityState == Actor.CapabilityState.FULLY_FUNCTIONAL)
+			AssociatedActor.currentCapabilityState == Actor.CapabilityState.NORMAL)
 		{
 			// A new swing only starts when none is in progress, or on a different side after more
 			// than maximumTimeBetweenAttacks (100 s) since the last one.
@@ -422,7 +422,7 @@ public class MeleeCombatScript : MonoBehaviour {
 	{
 		if(AssociatedActor.RRBike.IsKnockedOffBike)
 			return;
-		if(AssociatedActor.currentCapabilityState != Actor.CapabilityState.FULLY_FUNCTIONAL)
+		if(AssociatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL)
 			return;
 		// A kick already in progress is not restarted for the same side or a sideless request.
 		if(currentlyKicking && (newAttackSide == currentAttackSide || newAttackSide == AttackSide.NONE))
@@ -756,7 +756,7 @@ public class MeleeCombatScript : MonoBehaviour {
 	{
 		// Deflect needs input and full function, except that a player stunned with
 		// STUNNED_CANT_ATTACK_AND_AI_CANT_DEFLECT may still deflect.
-		if(!AssociatedActor.RRActorController.Deflect || AssociatedActor.currentCapabilityState != Actor.CapabilityState.FULLY_FUNCTIONAL &&
+		if(!AssociatedActor.RRActorController.Deflect || AssociatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL &&
 			!(AssociatedActor.IsPlayer && AssociatedActor.currentCapabilityState == Actor.CapabilityState.STUNNED_CANT_ATTACK_AND_AI_CANT_DEFLECT))
 			return;
 		

@@ -912,7 +912,7 @@ public class Overseer : SessionManagerBase<Overseer>
 		if (IsGUIModeActive)
 		{
 			IsGUIModeActive = false;
-			if (GUIManager.GUICamera.CurrentState != GUICamera.State.Normal)
+			if (GUIManager.GUICamera.CurrentState != GUICamera.State.Unblurred)
 			{
 				GUIManager.GUICamera.StopBlurringGameView(1f);
 			}
@@ -983,7 +983,7 @@ public class Overseer : SessionManagerBase<Overseer>
 			}
 			else
 			{
-				if (GUIManager.GUICamera.CurrentState != GUICamera.State.Normal)
+				if (GUIManager.GUICamera.CurrentState != GUICamera.State.Unblurred)
 				{
 					GUIManager.GUICamera.StopBlurringGameView(pauseTransitionTime);
 				}

@@ -116,7 +116,7 @@ public class PauseMenu : GUIMenu {
         }
         // Only quick race has a quit path; in any other mode the menu stays open and the pause
         // flag stays set.
-        if (GameMode.Current.GameType == GameModeEnum.QuickRace) {
+        if (GameMode.Current.GameType == GameMode.Type.QuickRace) {
             HideGUIPopup();
             GameMode.Current.PlayerQuit();
             GameIsInPauseMenu = false;

@@ -127,7 +127,7 @@ public class PlayerProjectileWeaponCombatController : PlayerCombatController {
 	protected void AutoCheckTarget ()
 	{
 		// Targets are re-checked only while conscious and after the check interval has elapsed.
-		if (associatedPlayer.actor.currentCapabilityState == Actor.EnumCurrentCapabilityState.CONSCIOUS
+		if (associatedPlayer.actor.currentCapabilityState == Actor.CapabilityState.NORMAL
 			&& Time.time > momentOfLastTargetCheck + TimeBetweenAutoTargetChecks)
 		{
 			CheckForTargets ();
@@ -191,7 +191,7 @@ public class PlayerProjectileWeaponCombatController : PlayerCombatController {
 		}
 
 		AutoCheckTarget ();
-		if (associatedPlayer.actor.currentCapabilityState == Actor.EnumCurrentCapabilityState.CONSCIOUS)
+		if (associatedPlayer.actor.currentCapabilityState == Actor.CapabilityState.NORMAL)
 		{
 			if (targetFoundToAimAt)
 			{

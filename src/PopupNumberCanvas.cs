@@ -1,4 +1,5 @@
 using SGF;
+using BradaNo.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -197,7 +197,7 @@ public class QuickRaceLevelSelectMenu : GUIMenu {
         if (GameMode.Current == null) {
             Manager<Overseer>.Instance.GoToSceneSync(RRScene.MainMenu);
         }
-        else if (GameMode.Current.GameType == GameModeEnum.QuickRace) {
+        else if (GameMode.Current.GameType == GameMode.Type.QuickRace) {
             GameMode.Current.PlayerQuit();
         } 
         else {

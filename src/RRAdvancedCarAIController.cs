@@ -978,6 +978,9 @@ public class RRAdvancedCarAIController : RRCarAIController
 
 }
 
+// ForwardRayCastResults is built from ForwardRayCastResults.cs, whose constructor fills the hit
+// arrays; this second copy stays out of the build.
+#if SECOND_FORWARD_RAYCAST_RESULTS
 struct ForwardRayCastResults
 {
 	public HitInfoBoolean forwardHitInfo;
@@ -995,3 +998,4 @@ struct ForwardRayCastResults
 		rightHitInfoArray = new HitInfoBoolean[9];
 	}
 }
+#endif

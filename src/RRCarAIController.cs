@@ -467,7 +467,7 @@ public class RRCarAIController : MonoBehaviour
                 && alliedBike.RRHealthTracker.isAlive
                 && !alliedBike.RRBike.IsKnockedOffBike
                 //make sure we are on the correct team
-                && (alliedBike.allegiance == Participant.Allegiance.PlayerTeam || alliedBike.allegiance == Participant.Allegiance.PlayerTeamSecondary))
+                && (alliedBike.allegiance == Participant.Allegiance.PlayerTeamPrimary || alliedBike.allegiance == Participant.Allegiance.PlayerTeamSecondary))
             {
                 // Ignore players for now
                 if (alliedBike.IsPlayer) continue;
@@ -525,7 +525,7 @@ public class RRCarAIController : MonoBehaviour
                 //don't terminate the missile seekers that are not controllable
                 && enemyBike.allegiance != Participant.Allegiance.DoNotAttackThisTeam
                 //make sure we are not on the player's team
-                && enemyBike.allegiance != Participant.Allegiance.PlayerTeam && enemyBike.allegiance != Participant.Allegiance.PlayerTeamSecondary)
+                && enemyBike.allegiance != Participant.Allegiance.PlayerTeamPrimary && enemyBike.allegiance != Participant.Allegiance.PlayerTeamSecondary)
             {
                 Vector3 enemyBikePosition = enemyBike.RRBike.bikePosition;
 

@@ -149,7 +149,7 @@ public class RRGameMode_PerformanceTesting : GameMode
         // This writes to the shared prefab, not a copy, so the raised max health carries over to
         // anything spawned from that prefab afterwards.
         playerActorPrefab.actorStats.startOfRunMaxHealth = float.MaxValue;
-        CreateDebugPlayer(playerActorPrefab, out player);
+        CreateDebugPlayer(playerActorPrefab, ref player);
 
         // The sweep always begins at the first gameplay scene, whatever scene is open.
         _targetScene = SceneExtensions.GameplayScenes[0];
@@ -158,7 +158,7 @@ public class RRGameMode_PerformanceTesting : GameMode
         CurrentLevelIndex = 0;
 
         Manager<Overseer>.Instance.SwitchFromGameplayModeToGuiMode();
-        Manager<Overseer>.Instance.GoToSceneSync(TargetScene, withAction: EnterMissionSelection);
+        Manager<Overseer>.Instance.GoToSceneSync(TargetScene, onSceneLoaded: EnterMissionSelection);
 
         return true;
     }

@@ -617,7 +617,7 @@ public class RRHUD : MonoBehaviour {
         if (!(SavedDataManager.playerSave.tutorialHUDViewed))
         {
             StartCoroutine(ShowAccelerateMeterTutorial());
-		FlurryAnalysis.Instance.TutorialShowEvent(TutorialStep.STEER);
+		MSingleton<FlurryAnalysis>.Instance.TutorialShowEvent((int)TutorialStep.STEER);
         }
         // All buff icons are hidden first, then re-enabled for each purchased store item, so a
         // buff no longer owned does not stay lit from a previous actuation.
@@ -2227,7 +2227,7 @@ public class RRHUD : MonoBehaviour {
 		rangedAttack_btn.gameObject.SetActive(true);
 		if (!(SavedDataManager.playerSave.tutorialHUDViewed))
 		{
-			FlurryAnalysis.Instance.TutorialShowEvent(TutorialStep.ATTACK);
+			MSingleton<FlurryAnalysis>.Instance.TutorialShowEvent((int)TutorialStep.ATTACK);
 			StartCoroutine(ShowNormalTutorialElement(UI_TutorialRangedWeapon.transform));
 		}
 	}

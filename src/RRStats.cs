@@ -605,9 +605,9 @@ public class RRStats : Manager<RRStats>
     void OnMissionEnding(bool didWin)
     {
 
-        // Race results are only tallied in the Carearea game type. Every other mode returns before
+        // Race results are only tallied in the quick race game type. Every other mode returns before
         // any counter changes.
-        if (GameMode.Current.GameType != GameType.Carearea)
+        if (GameMode.Current.GameType != GameMode.Type.QuickRace)
         {
             return;
         }

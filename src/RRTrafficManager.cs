@@ -230,11 +230,11 @@ public class RRTrafficManager : SceneManagerBase<RRTrafficManager> {
     // Called by the RRMission to give this object all of the references it'll need to do it's work.
     protected override bool AttemptToInitializeForGameplay() {
         if (GameMode.Current == null)
-            throw new ActivationException($"{nameof(RRTrafficManager)}.{nameof(InitializeGameplay)} relies on the existence of an {nameof(RRGameMode)}");
+            throw new ActivationException($"{nameof(RRTrafficManager)}.{nameof(InitializeForGameplay)} relies on the existence of an {nameof(GameMode)}");
         if (GameMode.Current.CurrentMission == null)
-            throw new ActivationException($"{nameof(RRTrafficManager)}.{nameof(InitializeGameplay)} relies on the existence of an {nameof(RRGameMode)}.{nameof(RRGameMode.CurrentMission)}");
+            throw new ActivationException($"{nameof(RRTrafficManager)}.{nameof(InitializeForGameplay)} relies on the existence of an {nameof(GameMode)}.{nameof(GameMode.CurrentMission)}");
         if (!GameMode.Current.CurrentMission.IsMissionInitialized)
-            throw new ActivationException($"{nameof(RRTrafficManager)}.{nameof(InitializeGameplay)} relies on {nameof(RRGameMode)}.{nameof(RRGameMode.CurrentMission)}.{nameof(Mission.IsInitialized)}");
+            throw new ActivationException($"{nameof(RRTrafficManager)}.{nameof(InitializeForGameplay)} relies on {nameof(GameMode)}.{nameof(GameMode.CurrentMission)}.{nameof(Mission.IsMissionInitialized)}");
 
         roadData                        =   Manager<SceneManager>.Instance.mainRoad;
 

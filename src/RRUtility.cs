@@ -72,7 +72,7 @@ public static class RRUtility
     /// Returns true when there is no current game mode, or when the point is at least 2000 units
     /// from the player camera or behind it. A null Player will throw.
     /// </summary>
-    public static bool IsPointNotOnCamera_Simple(Vector3 pointToCheck)
+    public static bool IsPointNotOnCamera_Simple(this Vector3 pointToCheck)
     {
         Debug.Log("todo quality manager");
         float minDistanceFromCameraToCheck = 2000f;

@@ -309,7 +309,7 @@ public class RagdollController : MonoBehaviour
             {
                 if(associatedActor.UnchangingElements.myWeaponSelectScript.allWeaponsInInventory[i] != null)
                 {
-                    StartCoroutine(riderWeaponSelectScript.DropPhysicalWeaponObjectFromRidersBody(associatedActor.UnchangingElements.myWeaponSelectScript.allWeaponsInInventory[i]));
+                    StartCoroutine(riderWeaponSelectScript.DropPhysicalWeaponObjectFromRidersBody(associatedActor.UnchangingElements.myWeaponSelectScript.allWeaponsInInventory[i], 0.0f));
                 }
             }
             

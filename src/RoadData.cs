@@ -137,7 +137,7 @@ public class RoadData
 		if ( transformNameComparer == null )
 		{
 			// Super awesome name string sorting
-			IComparer<string> sc = new NaturalSortComparer<string>(ignoreCase:true);
+			IComparer<string> sc = new NaturalSortComparer<string>(true);
 			// Natural sort keeps "Marker10" after "Marker9", where a plain string sort would put
 			// it after "Marker1".
 			transformNameComparer = (a, b) => { return sc.Compare(a.name, b.name); };
