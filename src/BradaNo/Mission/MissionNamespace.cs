@@ -1,0 +1,4 @@
+// Overseer imports BradaNo.Mission; the mission types themselves are global.
+namespace BradaNo.Mission
+{
+}
