@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The page marker of a garage player region.
+/// </summary>
+public class GUIPagination : MonoBehaviour
+{
+}

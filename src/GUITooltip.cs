@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The tooltip of a store player region.
+/// </summary>
+public class GUITooltip : MonoBehaviour
+{
+}
