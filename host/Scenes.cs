@@ -1,0 +1,228 @@
+// The scenes and assets the game starts with, built in code (no scene files): the Overseer prefab with its managers, data and GUI, and the MainMenu scene.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.Loader;
+
+namespace Host
+{
+	public static class Scenes
+	{
+		/// <summary>Seconds a menu animation state (show or hide) lasts.</summary>
+		private const float MenuAnimationLength = 0.25f;
+
+		private static Overseer overseerPrefab;
+		private static RuntimeAnimatorController menuAnimations;
+
+		/// <summary>Builds the Overseer prefab and its assets and registers the scene hook (again after Engine.ResetWorld).</summary>
+		public static void Register()
+		{
+			DescribeParts();
+			menuAnimations = new RuntimeAnimatorController { name = "Menu Animations" };
+			menuAnimations.AddState("None", null, 0f);
+			menuAnimations.AddState("Show", "Show", MenuAnimationLength);
+			menuAnimations.AddState("ShowReverse", "Show", MenuAnimationLength);
+			menuAnimations.AddState("Idle", null, 0f);
+			menuAnimations.AddState("Hide", "Hide", MenuAnimationLength);
+			menuAnimations.AddState("HideReverse", "Hide", MenuAnimationLength);
+			overseerPrefab = BuildOverseerPrefab();
+			Engine.SceneLoader = Build;
+		}
+
+		/// <summary>The scene hook: the named scene's objects.</summary>
+		public static void Build(string scene)
+		{
+			if (scene == RRScene.MainMenu.GetName())
+			{
+				BuildMainMenu();
+			}
+			else
+			{
+				Debug.LogWarning("The host has no objects for the scene '" + scene + "'.");
+			}
+		}
+
+		/// <summary>MainMenu: the placeholder that brings the Overseer in, and the garage camera.</summary>
+		private static void BuildMainMenu()
+		{
+			GameObject cameras = new GameObject("Cameras");
+			cameras.SetActive(false);
+			RRCameraManager cameraManager = cameras.AddComponent<RRCameraManager>();
+			RRCamera garageCamera = Make<RRCamera>(cameras.transform, "Garage Camera");
+			garageCamera.gameObject.AddComponent<Camera>();
+			Set(cameraManager, "sceneCameraEntries", new List<RRCameraManager.SceneCameraEntry> { new RRCameraManager.SceneCameraEntry { camera = garageCamera } });
+			Loaded(cameras);
+
+			GameObject placeholder = new GameObject("OverseerPlaceholder");
+			placeholder.SetActive(false);
+			Set(placeholder.AddComponent<OverseerPlaceholder>(), "overseerPrefab", overseerPrefab);
+
+			cameras.SetActive(true);
+			placeholder.SetActive(true);
+		}
+
+		private static Overseer BuildOverseerPrefab()
+		{
+			GameObject root = new GameObject("Overseer");
+			Engine.MakePrefab(root);
+			Overseer overseer = root.AddComponent<Overseer>();
+			Wire(overseer, "assetGpuLoader", "missionWinSound", "missionWinSound2", "missionFailSound1", "healthPickupAudio", "nitroPickupAudio", "moneyPickupAudio");
+			Make<AudioManager>(root.transform, "AudioManager");
+			Make<GUIInputManager>(root.transform, "GUIInputManager");
+			Make<RRSpawnPool>(root.transform, "RRSpawnPool");
+			Make<RRStats>(root.transform, "RRStats");
+			ImpactEffectsManager impactEffects = Make<ImpactEffectsManager>(root.transform, "ImpactEffectsManager");
+			// The garage's purchase and upgrade effects.
+			impactEffects.unlockBikeAndRider = Prefab<ParticleSystem>("Unlock Effect").gameObject;
+			impactEffects.upgradeBikeAndRider = Prefab<ParticleSystem>("Upgrade Effect").gameObject;
+			Make<PerformanceTracker>(root.transform, "PerformanceTracker");
+
+			// The GUI stays off until the Overseer's application stage turns it on.
+			GameObject gui = new GameObject("GUI");
+			gui.transform.SetParent(root.transform, false);
+			gui.tag = "GUI";
+			gui.SetActive(false);
+			GUIManager guiManager = gui.AddComponent<GUIManager>();
+			Wire(guiManager, "guiCamera", "guiAudioListener", "guiAudioSource", "obfuscator", "subtitleLabel", "splashScreenControl", "popupTips",
+				"loadingScreen", "mainMenu", "optionMenu", "dailyBonusMenu", "iapMenu", "onSaleMenu", "bikeSelectionMenu", "quickRaceLevelSelectMenu",
+				"storeMenu", "pauseMenu", "quickRaceResultsMenu", "rateMenu", "creditDialog", "exitDialog");
+			Set(guiManager, "allPopups", gui.GetComponentsInChildren<GUIPopup>(true));
+			foreach (string clip in new[] { "onSelectClip", "onClickClip", "onCloseClip", "purchaseSuccessfulClip", "upgradeClip" })
+			{
+				Set(guiManager, clip, new AudioClip(clip, 0.5f));
+			}
+			Set(overseer, "guiRoot", gui);
+
+			AudioManager audio = root.GetComponentInChildren<AudioManager>(true);
+			foreach (string clip in new[] { "mainMenuMusicClip", "desertDaySceneMusicClip", "urbanDaySceneMusicClip", "urbanNightSceneMusicClip" })
+			{
+				Set(audio, clip, new AudioClip(clip, 120f));
+			}
+
+			Set(overseer, "generalData", Asset<GeneralDataContainer>("General Data", FillGeneralData));
+			Set(overseer, "gameModeData", Asset<GameModeDataContainer>("Game Mode Data"));
+			Set(overseer, "garageData", Asset<GarageDataContainer>("Garage Data", FillGarageData));
+			Set(overseer, "aiData", Asset<AIDataContainer>("AI Data"));
+			Set(overseer, "storyData", Asset<StoryDataContainer>("Story Data"));
+			Set(overseer, "weaponDropData", Asset<WeaponDropDataContainer>("Weapon Drop Data"));
+			Set(overseer, "textStyleData", Asset<BradaNo.Tools.NGUI.TextStylesContainer>("Text Styles"));
+			Set(overseer, "riderNames", Asset<RiderNames>("Rider Names"));
+
+			Loaded(root);
+			return overseer;
+		}
+
+		/// <summary>The quick race missions: one per row of the MissionData table, in the Game scene.</summary>
+		private static void FillGeneralData(GeneralDataContainer data)
+		{
+			List<MissionReference> missions = new List<MissionReference>();
+			foreach (MissionData row in DataManager.GetMissionDataList())
+			{
+				missions.Add(new MissionReference(RRScene.Game, row.missionID, "Level " + row.missionID, row.missionType.ToString()));
+			}
+			Set(data, "quickRaceMissions", missions);
+			Set(data, "playerCameraLayers", new int[4]);
+		}
+
+		/// <summary>The garage: the bike, rider and weapon a new save starts with (SavedDataManager.PlayerSave), and a bike and a weapon to buy.</summary>
+		private static void FillGarageData(GarageDataContainer garage)
+		{
+			GarageBike deathMoto = GarageBikeOf(Prefab<BikeAttributes>("Death Moto", "bikeName"));
+			// A second bike, so the garage's wheel has a next one to turn to; its name and price are the host's placeholders.
+			GarageBike secondMoto = GarageBikeOf(Prefab<BikeAttributes>("Second Moto", "bikeName"));
+			secondMoto.BikePrefab.bikeAdditionalInfo.moneyCostToUnlock = 500;
+			RiderAttributes rider = Prefab<RiderAttributes>("Tom", "riderName");
+			rider.riderAdditionalInfo = rider.gameObject.AddComponent<RiderAdditionalInfo>();
+			GarageRider garageRider = new GarageRider();
+			Set(garageRider, "riderPrefab", rider);
+			GarageWeapon axe = new GarageWeapon();
+			Set(axe, "weaponPrefab", Prefab<SwingableMeleeWeapon>("Axe", "weaponName"));
+			// The weapon the garage's store tutorial has the player buy: weapon item 1, named "Pipe" (GUISelectionItem), a melee
+			// weapon as the weapon info panel shows melee stats only. Its price is the host's placeholder.
+			GarageWeapon pipe = new GarageWeapon();
+			Set(pipe, "weaponPrefab", Prefab<SwingableMeleeWeapon>("Pipe", "weaponName"));
+			pipe.WeaponPrefab.moneyCostToUnlock = 300;
+			Set(garage, "selectableBikes", new List<GarageBike> { deathMoto, secondMoto });
+			Set(garage, "selectableRiders", new List<GarageRider> { garageRider });
+			Set(garage, "selectableWeapons", new List<GarageWeapon> { axe, pipe });
+			foreach (Component prefab in new Component[] { deathMoto.BikePrefab, secondMoto.BikePrefab, rider, axe.WeaponPrefab, pipe.WeaponPrefab })
+			{
+				Loaded(prefab.gameObject);
+			}
+		}
+
+		/// <summary>A garage entry for the bike prefab, which is given its unlock price holder.</summary>
+		private static GarageBike GarageBikeOf(BikeAttributes bike)
+		{
+			bike.bikeAdditionalInfo = bike.gameObject.AddComponent<RiderAdditionalInfo>();
+			GarageBike entry = new GarageBike();
+			Set(entry, "bikePrefab", bike);
+			return entry;
+		}
+
+		/// <summary>A prefab (outside the scene, copied by Instantiate) with the component, named in the field given.</summary>
+		private static T Prefab<T>(string name, string nameField) where T : Component
+		{
+			T component = Prefab<T>(name);
+			Set(component, nameField, name);
+			return component;
+		}
+
+		private static T Prefab<T>(string name) where T : Component
+		{
+			GameObject prefab = new GameObject(name);
+			Engine.MakePrefab(prefab);
+			return prefab.AddComponent<T>();
+		}
+
+		/// <summary>The serialized fields that the scene's objects have filled, by type (see Loader.Make).</summary>
+		private static void DescribeParts()
+		{
+			Parts.Clear();
+			Extras.Clear();
+			Extras[typeof(GUIPopup)] = c => c.gameObject.AddComponent<UIPanel>();
+			Extras[typeof(GUICamera)] = c => c.gameObject.AddComponent<Camera>();
+			Extras[typeof(GUIInteractable)] = c => ((GUIInteractable)c).selectionCollider = c.gameObject.AddComponent<BoxCollider>();
+			Extras[typeof(GUIAnimator)] = c =>
+			{
+				Animator animator = c.gameObject.AddComponent<Animator>();
+				animator.runtimeAnimatorController = menuAnimations;
+				animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+				Set(c, "animController", menuAnimations);
+				foreach (string state in new[] { "Show", "ShowReverse", "Idle", "Hide", "HideReverse" })
+				{
+					Set(c, char.ToLowerInvariant(state[0]) + state.Substring(1) + "Animation", new AnimatorStateReference { name = state, nameHash = Animator.StringToHash(state) });
+				}
+			};
+
+			Parts[typeof(AudioManager)] = new[] { "musicPlayerAudioSource" };
+			Parts[typeof(SplashScreenControl)] = new[] { "openingSplashes[1]", "mainMenuSplash" };
+			Parts[typeof(PopupTips)] = new[] { "tipsLabel" };
+			Parts[typeof(LoadingScreen)] = new[] { "hintLabel" };
+			Parts[typeof(MainMenu)] = new[] { "garageButton", "quickRaceButton", "optionButton", "iapStoreButton", "onSaleButton", "onSaleCountDownLabel", "playerMoney", "animationList[1]" };
+			Parts[typeof(OptionMenu)] = new[] { "backButton", "musicButton", "musicCheckMark", "soundButton", "soundCheckMark", "notifitionButton", "notificationCheckMark", "creditButton", "animationList[1]" };
+			Parts[typeof(DailyBonusMenu)] = new[] { "closeButton" };
+			Parts[typeof(IAPMenu)] = new[] { "iapItems[" + DataManager.GetIAPItemDataList().Count + "]", "playerMoney", "BackButton", "animationList[1]" };
+			Parts[typeof(GUIIAPItem)] = new[] { "buyButton", "goldLabel", "priceLabel", "goldIcon" };
+			Parts[typeof(OnSaleMenu)] = new[] { "playerMoney", "iapStoreButton", "backButton", "purchaseButton", "countDown", "animationList[1]" };
+			Parts[typeof(BikeSelectionMenu)] = new[] { "playerRegion", "tutorialIcon", "button_ForToturial", "weaponIcon_ForTutorial", "backButton", "readyButton" };
+			// The garage region: its tabs, info and icon panels, ready banner and shared parts (selection wheel, slider, buy button...).
+			Parts[typeof(GUIPlayerJoinRegion)] = new[] { All };
+			Parts[typeof(GUIInteractable)] = new string[0];
+			Parts[typeof(GUIAnimator)] = new string[0];
+			Parts[typeof(QuickRaceLevelSelectMenu)] = new[] { "listItemTemplate", "scenePreviewTexture", "lockSprite", "missionDescriptionLabel",
+				"levelNodePoints[" + DataManager.GetMissionDataList().Count + "]", "BackButton", "scrollView", "playerMoney", "iapStoreButton" };
+			Parts[typeof(GUIQuickRaceListItem)] = new[] { "missionButton", "missionIDLabel_Unlocked", "missionIDLabel_Locked", "missionIDSprite_Locked", "stars[3]", "pathBg_Sprite", "pathFill_Sprite" };
+			Parts[typeof(StoreMenu)] = new[] { "storeItemsParent", "startButton", "iapStoreButton", "playerMoney", "missionDescribe", "animationList[1]",
+				"playerRegion.purchasedItemsParent", "playerRegion.doneNavButton", "playerRegion.doneIndicator", "playerRegion.moneyLabel" };
+			Parts[typeof(PauseMenu)] = new[] { "retryButton", "resumeButton", "mapButton", "closeButton", "musicButton", "musicCheckMark", "soundButton", "soundCheckMark", "animationList[1]" };
+			Parts[typeof(QuickRaceResultsMenu)] = new[] { "resultEntryTemplate", "grid", "winTexture", "failTexture", "nextButton", "retryButton", "mapButton", "menuButtton_Normal",
+				"iapStoreButton", "playerMoney", "normalMode", "endlessMode", "distanceLabel", "killNumbersLabel", "rewardLabel", "menuButton_Endless", "retryButton_EndLess",
+				"background", "tutorialIcon", "buttonSprite_ForTutorial", "animationList_NormalMode[1]", "animationList_EndlessMode[1]" };
+			Parts[typeof(GUIQuickRaceResultsEntry)] = new[] { "racerNameLabel", "finishPositionLabel", "finishPositionSprite", "finishTimeLabel", "playerNumberLabel", "bestLabel" };
+			Parts[typeof(RateMenu)] = new[] { "rateButton", "closeButton", "animationList[1]" };
+			Parts[typeof(CreditDialog)] = new[] { "closeButton" };
+			Parts[typeof(ExitDialog)] = new[] { "quitButton", "cancelButton" };
+		}
+	}
+}
