@@ -23,7 +23,7 @@ namespace Host
 		/// <summary>Which serialized fields of a type get a child object of the field's type when one is made (see Make).</summary>
 		public static readonly Dictionary<Type, string[]> Parts = new Dictionary<Type, string[]>();
 
-		/// <summary>As a type's parts: every serialized field holding a component or object, and so on below it (see WireAll).</summary>
+		/// <summary>Among a type's parts: every other serialized field holding a component or object, and so on below it (see WireAll).</summary>
 		public const string All = "*";
 
 		private const int MaxAllDepth = 6;
@@ -82,13 +82,14 @@ namespace Host
 			{
 				parts = new[] { All };
 			}
-			if (parts != null && parts.Length == 1 && parts[0] == All)
+			if (parts != null)
 			{
-				WireAll(component, component);
-			}
-			else if (parts != null)
-			{
-				Wire(component, parts);
+				// The named parts first, then (with All among them) every other field.
+				Wire(component, Array.FindAll(parts, part => part != All));
+				if (Array.IndexOf(parts, All) >= 0)
+				{
+					WireAll(component, component);
+				}
 			}
 			return component;
 		}

@@ -17,7 +17,9 @@ namespace Host
 		/// <summary>The game's save files (SavedDataManager's names), under the data folder.</summary>
 		public static readonly string[] SaveFiles = { "PlayerData.save", "GameSettings.dat" };
 
-		private static bool applicationReported, sceneReported, splashReported, mainMenuReported;
+		private static bool applicationReported, splashReported, mainMenuReported, resultsReported;
+		private static string sceneReported;
+		private static Mission missionReported;
 
 		/// <summary>Where the game keeps the named save file.</summary>
 		public static string SaveFilePath(string fileName)
@@ -28,7 +30,9 @@ namespace Host
 		/// <summary>What Unity does before the first frame: the scene hook is registered and MainMenu is loaded as the first scene.</summary>
 		public static void Setup()
 		{
-			applicationReported = sceneReported = splashReported = mainMenuReported = false;
+			applicationReported = splashReported = mainMenuReported = resultsReported = false;
+			sceneReported = null;
+			missionReported = null;
 			foreach (string file in SaveFiles)
 			{
 				Console.WriteLine("[host] " + (File.Exists(SaveFilePath(file)) ? "found " : "no ") + file + " in " + Application.persistentDataPath);
@@ -37,15 +41,41 @@ namespace Host
 			Engine.LoadFirstScene(RRScene.MainMenu.GetName());
 		}
 
-		/// <summary>Runs the player loop for the given seconds of game time, at the fixed step.</summary>
+		/// <summary>Runs the player loop for the given seconds, at the fixed step.</summary>
 		public static void Run(float seconds)
 		{
+			Run(seconds, null, null);
+		}
+
+		/// <summary>
+		/// Runs the player loop for at most the given seconds, each frame followed by the engine's trigger
+		/// messages for end zones; before each frame, beforeFrame (input) runs. Stops early, returning
+		/// true, once until holds.
+		/// </summary>
+		public static bool Run(float seconds, Func<bool> until, Action beforeFrame)
+		{
 			int frames = (int)Math.Ceiling(seconds / Step);
-			for (int i = 0; i < frames; i++)
+			for (int i = 0; i < frames && !Engine.HasQuit; i++)
 			{
+				if (until != null && until())
+				{
+					return true;
+				}
+				if (beforeFrame != null)
+				{
+					beforeFrame();
+				}
 				Engine.Frame(Step);
+				EndZoneTriggers.Step();
 				Report();
 			}
+			return until != null && until();
+		}
+
+		/// <summary>The time stamp of the host's notes.</summary>
+		public static string Now
+		{
+			get { return Time.unscaledTime.ToString("0.00", CultureInfo.InvariantCulture) + " s: "; }
 		}
 
 		/// <summary>Quitting as the player does: OnApplicationQuit, then every object goes.</summary>
@@ -64,17 +94,22 @@ namespace Host
 		private static void Report()
 		{
 			Overseer overseer = UnityEngine.Object.FindObjectOfType<Overseer>();
-			string at = "[host] " + Time.unscaledTime.ToString("0.00", CultureInfo.InvariantCulture) + " s: ";
+			string at = "[host] " + Now;
 			if (!applicationReported && overseer != null && overseer.IsInitializedForApplication)
 			{
 				applicationReported = true;
 				Console.WriteLine(at + "application stage initialized");
 			}
-			if (!sceneReported && overseer != null && overseer.IsInitializedForScene)
+			if (overseer == null || !overseer.IsInitializedForScene)
 			{
-				sceneReported = true;
-				Console.WriteLine(at + "scene stage initialized (" + Application.loadedLevelName + ")");
+				sceneReported = null;
 			}
+			else if (sceneReported == null)
+			{
+				sceneReported = Application.loadedLevelName;
+				Console.WriteLine(at + "scene stage initialized (" + sceneReported + ")");
+			}
+			ReportRace(at);
 			GUIManager guiManager = UnityEngine.Object.FindObjectOfType<GUIManager>();
 			if (!splashReported && guiManager != null && GUIManager.SplashScreenControl.gameObject.activeInHierarchy)
 			{
@@ -88,28 +123,68 @@ namespace Host
 				Console.WriteLine(at + "main menu shown (save: " + save.MoneyAcquired + " coins, " + save.usedBike + ", " + save.usedRider + ", " + save.usedWeapon + ")");
 			}
 		}
+
+		/// <summary>The race's notes: the mission starting, its end, and the results screen.</summary>
+		private static void ReportRace(string at)
+		{
+			Mission mission = GameMode.Current != null ? GameMode.Current.CurrentMission : null;
+			if (mission != null && mission != missionReported && mission.IsActuated)
+			{
+				missionReported = mission;
+				resultsReported = false;
+				Console.WriteLine(at + "race started: mission " + mission.ID + " '" + mission.Name + "' (" + mission.MissionType + ", " + mission.missionDifficulty
+					+ "), " + Manager<SceneManager>.Instance.mainRoad.nodes.Length + " road nodes, " + Actor.AllActuated.Count + " riders on the road");
+			}
+			if (mission != null && mission == missionReported && mission.HasMissionEnded && !resultsReported && GUIManager.QuickRaceResultsMenu.IsShowing)
+			{
+				resultsReported = true;
+				RaceMission race = mission as RaceMission;
+				string place = "";
+				if (race != null)
+				{
+					foreach (RaceResult result in race.Results.Values)
+					{
+						place += result.participant.IsPlayer ? ", the player placed " + (result.finishPosition + 1) + " of " + race.Results.Count : "";
+					}
+				}
+				Console.WriteLine(at + "mission " + mission.ID + " " + (mission.IsMissionWin ? "won" : "failed") + " after " + mission.MissionTime.ToString("0.00", CultureInfo.InvariantCulture)
+					+ " s of race time" + place + "; results shown (save: " + SavedDataManager.playerSave.MoneyAcquired + " coins, mission progress " + SavedDataManager.playerSave.GetMissionProgressByID(mission.ID) + ")");
+			}
+		}
 	}
 
 	public static class Program
 	{
-		/// <summary>dotnet run --project host -- [--data DIR] [SECONDS]</summary>
+		/// <summary>dotnet run --project host -- [--data DIR] [--race MISSION_ID] [SECONDS]</summary>
 		public static int Main(string[] args)
 		{
 			float seconds = 10f;
+			int raceMission = 0;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--data" && i + 1 < args.Length)
 				{
 					Environment.SetEnvironmentVariable(Boot.DataPathVariable, args[++i]);
 				}
+				else if (args[i] == "--race" && i + 1 < args.Length && int.TryParse(args[i + 1], out raceMission))
+				{
+					i++;
+				}
 				else if (!float.TryParse(args[i], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
 				{
-					Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [SECONDS]");
+					Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--race MISSION_ID] [SECONDS]");
 					return 2;
 				}
 			}
 			Boot.Setup();
-			Boot.Run(seconds);
+			if (raceMission > 0)
+			{
+				RaceDriver.Play(raceMission, seconds);
+			}
+			else
+			{
+				Boot.Run(seconds);
+			}
 			Boot.Quit();
 			return 0;
 		}

@@ -1,4 +1,4 @@
-// The scenes and assets the game starts with, built in code (no scene files): the Overseer prefab with its managers, data and GUI, and the MainMenu scene.
+// The scenes and assets the game starts with, built in code (no scene files): the Overseer prefab with its managers, data and GUI, the MainMenu scene, and the Game scene (GameScene).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -35,6 +35,10 @@ namespace Host
 			if (scene == RRScene.MainMenu.GetName())
 			{
 				BuildMainMenu();
+			}
+			else if (scene == RRScene.Game.GetName())
+			{
+				GameScene.Build();
 			}
 			else
 			{
@@ -102,11 +106,11 @@ namespace Host
 			Set(overseer, "generalData", Asset<GeneralDataContainer>("General Data", FillGeneralData));
 			Set(overseer, "gameModeData", Asset<GameModeDataContainer>("Game Mode Data"));
 			Set(overseer, "garageData", Asset<GarageDataContainer>("Garage Data", FillGarageData));
-			Set(overseer, "aiData", Asset<AIDataContainer>("AI Data"));
+			Set(overseer, "aiData", Asset<AIDataContainer>("AI Data", FillAIData));
 			Set(overseer, "storyData", Asset<StoryDataContainer>("Story Data"));
 			Set(overseer, "weaponDropData", Asset<WeaponDropDataContainer>("Weapon Drop Data"));
 			Set(overseer, "textStyleData", Asset<BradaNo.Tools.NGUI.TextStylesContainer>("Text Styles"));
-			Set(overseer, "riderNames", Asset<RiderNames>("Rider Names"));
+			Set(overseer, "riderNames", Asset<RiderNames>("Rider Names", names => Set(names, "nonGangAssociatedNames", new[] { "Rider" })));
 
 			Loaded(root);
 			return overseer;
@@ -122,25 +126,51 @@ namespace Host
 			}
 			Set(data, "quickRaceMissions", missions);
 			Set(data, "playerCameraLayers", new int[4]);
+			GameScene.BuildAssets(data);
+		}
+
+		/// <summary>
+		/// How AI riders drive: the speeds they aim for (the bikes' top speed is 80) and how they hold
+		/// them, race and takedown rubber-banding, staying near and closing in on the player, lane
+		/// changes. The numbers are the host's placeholders.
+		/// </summary>
+		private static void FillAIData(AIDataContainer ai)
+		{
+			var values = new (string, float)[]
+			{
+				("baseSpeed", 60f), ("minimumSpeed", 30f), ("baseGasPedal", 1f), ("maximumGasPedalAmount", 1f), ("minimumGasPedalForMaintainingSpeed", 0.1f),
+				("maintainGasPedalAtThisSpeed", 2f), ("adjustGasPedalWhenThisCloseToDesiredSpeed", 5f), ("breakWhenOverTargetSpeedByThisAmountBikers", 10f),
+				("breakWhenOverTargetSpeedByThisAmountAdvCars", 10f), ("raceParticipantRubberbandingSpeedModifier", 0.5f),
+				("minimumRaceMissionParticipantRubberbandingSpeed", 45f), ("maximumRaceMissionParticipantRubberbandingSpeed", 75f),
+				("takedownParticipantRubberbandingSpeedModifier", 0.5f), ("minimumTakedownParticipantRubberbandingSpeed", 45f),
+				("maximumTakedownParticipantRubberbandingSpeed", 75f), ("distToPlayerToBehaveLikeStayNearPlayer", 30f), ("stayNearPlayerCatchUpSpeed", 75f),
+				("stayNearPlayerSlowDownSpeed", 50f), ("stayNearPlayerMagnetingDistance", 30f), ("defaultFullyMagnetingDistance", 15f), ("magnetingSpeedModifier", 1f),
+				("magnetingInFrontFactor", 1f), ("magnetingBehindFactor", -1f), ("minimumMagnetingSpeed", 30f), ("maximumMagnetingSpeed", 75f),
+				("minimumTimeBetweenLaneSwitches", 2f), ("maximumTimeBetweenLaneSwitches", 5f),
+			};
+			foreach ((string field, float value) in values)
+			{
+				Set(ai, field, value);
+			}
 		}
 
 		/// <summary>The garage: the bike, rider and weapon a new save starts with (SavedDataManager.PlayerSave), and a bike and a weapon to buy.</summary>
 		private static void FillGarageData(GarageDataContainer garage)
 		{
-			GarageBike deathMoto = GarageBikeOf(Prefab<BikeAttributes>("Death Moto", "bikeName"));
+			GarageBike deathMoto = GarageBikeOf(GameScene.BikeModel("Death Moto"));
 			// A second bike, so the garage's wheel has a next one to turn to; its name and price are the host's placeholders.
-			GarageBike secondMoto = GarageBikeOf(Prefab<BikeAttributes>("Second Moto", "bikeName"));
+			GarageBike secondMoto = GarageBikeOf(GameScene.BikeModel("Second Moto"));
 			secondMoto.BikePrefab.bikeAdditionalInfo.moneyCostToUnlock = 500;
-			RiderAttributes rider = Prefab<RiderAttributes>("Tom", "riderName");
+			RiderAttributes rider = GameScene.RiderModel("Tom");
 			rider.riderAdditionalInfo = rider.gameObject.AddComponent<RiderAdditionalInfo>();
 			GarageRider garageRider = new GarageRider();
 			Set(garageRider, "riderPrefab", rider);
 			GarageWeapon axe = new GarageWeapon();
-			Set(axe, "weaponPrefab", Prefab<SwingableMeleeWeapon>("Axe", "weaponName"));
+			Set(axe, "weaponPrefab", GameScene.MeleeWeapon("Axe"));
 			// The weapon the garage's store tutorial has the player buy: weapon item 1, named "Pipe" (GUISelectionItem), a melee
 			// weapon as the weapon info panel shows melee stats only. Its price is the host's placeholder.
 			GarageWeapon pipe = new GarageWeapon();
-			Set(pipe, "weaponPrefab", Prefab<SwingableMeleeWeapon>("Pipe", "weaponName"));
+			Set(pipe, "weaponPrefab", GameScene.MeleeWeapon("Pipe"));
 			pipe.WeaponPrefab.moneyCostToUnlock = 300;
 			Set(garage, "selectableBikes", new List<GarageBike> { deathMoto, secondMoto });
 			Set(garage, "selectableRiders", new List<GarageRider> { garageRider });
@@ -160,14 +190,7 @@ namespace Host
 			return entry;
 		}
 
-		/// <summary>A prefab (outside the scene, copied by Instantiate) with the component, named in the field given.</summary>
-		private static T Prefab<T>(string name, string nameField) where T : Component
-		{
-			T component = Prefab<T>(name);
-			Set(component, nameField, name);
-			return component;
-		}
-
+		/// <summary>A prefab (outside the scene, copied by Instantiate) with the component.</summary>
 		private static T Prefab<T>(string name) where T : Component
 		{
 			GameObject prefab = new GameObject(name);
@@ -182,6 +205,8 @@ namespace Host
 			Extras.Clear();
 			Extras[typeof(GUIPopup)] = c => c.gameObject.AddComponent<UIPanel>();
 			Extras[typeof(GUICamera)] = c => c.gameObject.AddComponent<Camera>();
+			// A uGUI button is drawn by the image beside it.
+			Extras[typeof(UnityEngine.UI.Button)] = c => c.gameObject.AddComponent<UnityEngine.UI.Image>();
 			Extras[typeof(GUIInteractable)] = c => ((GUIInteractable)c).selectionCollider = c.gameObject.AddComponent<BoxCollider>();
 			Extras[typeof(GUIAnimator)] = c =>
 			{
@@ -218,7 +243,7 @@ namespace Host
 			Parts[typeof(PauseMenu)] = new[] { "retryButton", "resumeButton", "mapButton", "closeButton", "musicButton", "musicCheckMark", "soundButton", "soundCheckMark", "animationList[1]" };
 			Parts[typeof(QuickRaceResultsMenu)] = new[] { "resultEntryTemplate", "grid", "winTexture", "failTexture", "nextButton", "retryButton", "mapButton", "menuButtton_Normal",
 				"iapStoreButton", "playerMoney", "normalMode", "endlessMode", "distanceLabel", "killNumbersLabel", "rewardLabel", "menuButton_Endless", "retryButton_EndLess",
-				"background", "tutorialIcon", "buttonSprite_ForTutorial", "animationList_NormalMode[1]", "animationList_EndlessMode[1]" };
+				"background", "tutorialIcon", "buttonSprite_ForTutorial", "animationList_NormalMode[3]", "animationList_EndlessMode[1]", All };
 			Parts[typeof(GUIQuickRaceResultsEntry)] = new[] { "racerNameLabel", "finishPositionLabel", "finishPositionSprite", "finishTimeLabel", "playerNumberLabel", "bestLabel" };
 			Parts[typeof(RateMenu)] = new[] { "rateButton", "closeButton", "animationList[1]" };
 			Parts[typeof(CreditDialog)] = new[] { "closeButton" };
