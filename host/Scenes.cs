@@ -96,6 +96,7 @@ namespace Host
 				Set(guiManager, clip, new AudioClip(clip, 0.5f));
 			}
 			Set(overseer, "guiRoot", gui);
+			FillStore(gui.GetComponentInChildren<StoreMenu>(true));
 
 			AudioManager audio = root.GetComponentInChildren<AudioManager>(true);
 			foreach (string clip in new[] { "mainMenuMusicClip", "desertDaySceneMusicClip", "urbanDaySceneMusicClip", "urbanNightSceneMusicClip" })
@@ -108,7 +109,7 @@ namespace Host
 			Set(overseer, "garageData", Asset<GarageDataContainer>("Garage Data", FillGarageData));
 			Set(overseer, "aiData", Asset<AIDataContainer>("AI Data", FillAIData));
 			Set(overseer, "storyData", Asset<StoryDataContainer>("Story Data"));
-			Set(overseer, "weaponDropData", Asset<WeaponDropDataContainer>("Weapon Drop Data"));
+			Set(overseer, "weaponDropData", Asset<WeaponDropDataContainer>("Weapon Drop Data", GameScene.FillWeaponDrops));
 			Set(overseer, "textStyleData", Asset<BradaNo.Tools.NGUI.TextStylesContainer>("Text Styles"));
 			Set(overseer, "riderNames", Asset<RiderNames>("Rider Names", names => Set(names, "nonGangAssociatedNames", new[] { "Rider" })));
 
@@ -181,6 +182,29 @@ namespace Host
 			}
 		}
 
+		/// <summary>
+		/// The pre-race store: one entry for each kind of enhancement, the item prefab it sells beside it.
+		/// Names, prices and amounts are the host's placeholders.
+		/// </summary>
+		private static void FillStore(StoreMenu store)
+		{
+			EnhancementBase[] items =
+			{
+				Prefab<AmmoUpEnhancement>("Ammo Up"), Prefab<AttackDamageUpEnhancement>("Damage Up"),
+				Prefab<MaxNitroAndHealthUpEnhancement>("Health And Nitro Up"), Prefab<OneUpEnhancement>("One Up"),
+			};
+			Transform parent = Get<Transform>(store, "storeItemsParent");
+			foreach (EnhancementBase item in items)
+			{
+				Set(item, "itemName", item.name);
+				Set(item, "basePrice", 100);
+				item.AmountToAddToStat = item is AttackDamageUpEnhancement ? 0.1f : item is AmmoUpEnhancement ? 0.25f : 20f;
+				Set(Make<GUIStoreItem>(parent, item.name), "cashAmountFormatText", "{0}");
+				Loaded(item.gameObject);
+			}
+			Set(store, "storeItems", items);
+		}
+
 		/// <summary>A garage entry for the bike prefab, which is given its unlock price holder.</summary>
 		private static GarageBike GarageBikeOf(BikeAttributes bike)
 		{
@@ -240,6 +264,7 @@ namespace Host
 			Parts[typeof(GUIQuickRaceListItem)] = new[] { "missionButton", "missionIDLabel_Unlocked", "missionIDLabel_Locked", "missionIDSprite_Locked", "stars[3]", "pathBg_Sprite", "pathFill_Sprite" };
 			Parts[typeof(StoreMenu)] = new[] { "storeItemsParent", "startButton", "iapStoreButton", "playerMoney", "missionDescribe", "animationList[1]",
 				"playerRegion.purchasedItemsParent", "playerRegion.doneNavButton", "playerRegion.doneIndicator", "playerRegion.moneyLabel" };
+			Parts[typeof(GUIStoreItem)] = new[] { "selectionInfo.animator", "itemNameLabel", "itemIcon", "itemCostLabel" };
 			Parts[typeof(PauseMenu)] = new[] { "retryButton", "resumeButton", "mapButton", "closeButton", "musicButton", "musicCheckMark", "soundButton", "soundCheckMark", "animationList[1]" };
 			Parts[typeof(QuickRaceResultsMenu)] = new[] { "resultEntryTemplate", "grid", "winTexture", "failTexture", "nextButton", "retryButton", "mapButton", "menuButtton_Normal",
 				"iapStoreButton", "playerMoney", "normalMode", "endlessMode", "distanceLabel", "killNumbersLabel", "rewardLabel", "menuButton_Endless", "retryButton_EndLess",

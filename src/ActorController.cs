@@ -56,7 +56,7 @@ public class ActorController : MonoBehaviour {
         
         // When allowInput is false, this zeroes the counter every frame, so any handler decrement
         // that follows can drive it negative.
-        if (!AllowInput) {
+        if (!allowInput) {
             suspendInputCounter = 0;
         }   
     }

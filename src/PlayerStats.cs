@@ -99,7 +99,8 @@ public class PlayerStats : ActorStats
 		AllyAttackMultiplier = StartOfRunAllyAttackMultiplier;
 		StoreHealthMultiplier = StartOfRunStoreHealthMultiplier;
 
-		currentMoney = 0;
+		// The run's cash starts as the saved coins: the pre-race store pays from both (StoreItemBase, GUIStoreItem).
+		currentMoney = SavedDataManager.playerSave != null ? SavedDataManager.playerSave.MoneyAcquired : 0;
 		totalMoneyOverEntireRun = 0;
 		currentXP = 0;
 		actorDamageTakenTrackerForPurposeOfFallingOff = 0f;

@@ -385,6 +385,8 @@ public class RRGameMode_QuickRace : GameMode
 			return;
 		}
 		Manager<Overseer>.Instance.SwitchFromGameplayModeToGuiMode();
+		// Paused behind the results, as behind the pre-race store: the race's start or leaving (End) unpauses.
+		Manager<Overseer>.Instance.SetPauseState(true);
 		GUIManager.QuickRaceResultsMenu.Show(ContinueMissionSequence);
 	}
 

@@ -147,7 +147,7 @@ public class RRPlayer
 		if (rrHUD != null)
 		{
 			rrHUD.RRTeardownHUD();
-			Object.Destroy(rrHUD.gameObject);
+			Object.DestroyImmediate(rrHUD.gameObject);
 		}
 		DestroyActor();
 

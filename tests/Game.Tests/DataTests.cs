@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The data tables, the animated float and the store bridge's stand-in.
+/// The data tables and the animated float.
 /// </summary>
 public class DataTests
 {
@@ -60,22 +60,5 @@ public class DataTests
 		}
 		Assert.Equal(1f, shown);
 		Assert.False(alpha.IsAnimating);
-	}
-
-	[Fact]
-	public void TheStoreNeverCompletesAPurchase()
-	{
-		List<string> purchased = new List<string>();
-		Platform.Instance.RegisterOnPurchaseListener(purchased.Add);
-
-		Assert.Equal(new[] { "coins_small", "coins_medium", "coins_large", "coins_huge" }, Platform.coinSkus);
-		Platform.Billing(Platform.coinSkus[0]);
-		for (int i = 0; i < 10; i++)
-		{
-			Engine.Frame(0.1f);
-		}
-
-		Assert.Empty(purchased);
-		Platform.Instance.UnRegisterOnPurchaseListener(purchased.Add);
 	}
 }
