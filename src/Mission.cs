@@ -119,6 +119,7 @@ public class Mission : MonoBehaviour
 
 	private RRSummonerMaster[] summonerMasters = new RRSummonerMaster[0];
 	private RRSummonerBase[] summoners = new RRSummonerBase[0];
+	private PickupSummoner[] pickupSummoners = new PickupSummoner[0];
 	private MissionFinishLine finishLine;
 
 	public int ID { get { return id; } }
@@ -264,6 +265,11 @@ public class Mission : MonoBehaviour
 		{
 			summoners[i].RRInitializeSummoner();
 		}
+		pickupSummoners = GetComponentsInChildren<PickupSummoner>(true);
+		for (int i = 0; i < pickupSummoners.Length; i++)
+		{
+			pickupSummoners[i].InitializeForGameplay();
+		}
 
 		return true;
 	}
@@ -290,6 +296,14 @@ public class Mission : MonoBehaviour
 
 	protected virtual bool AttemptToTeardownMission()
 	{
+		for (int i = 0; i < pickupSummoners.Length; i++)
+		{
+			if (pickupSummoners[i] != null)
+			{
+				pickupSummoners[i].TeardownForGameplay();
+			}
+		}
+		pickupSummoners = new PickupSummoner[0];
 		for (int i = 0; i < summoners.Length; i++)
 		{
 			if (summoners[i] != null)
@@ -358,6 +372,10 @@ public class Mission : MonoBehaviour
 		{
 			summonerMasters[i].RRActuateSummonMaster();
 		}
+		for (int i = 0; i < pickupSummoners.Length; i++)
+		{
+			pickupSummoners[i].ActuateForGameplay();
+		}
 		return true;
 	}
 
@@ -378,6 +396,13 @@ public class Mission : MonoBehaviour
 
 	protected virtual bool AttemptToDeactuateMission()
 	{
+		for (int i = 0; i < pickupSummoners.Length; i++)
+		{
+			if (pickupSummoners[i] != null)
+			{
+				pickupSummoners[i].DeactuateForGameplay();
+			}
+		}
 		for (int i = 0; i < summoners.Length; i++)
 		{
 			if (summoners[i] != null)

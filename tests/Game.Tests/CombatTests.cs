@@ -199,6 +199,17 @@ public class CombatTests : IDisposable
 	}
 
 	[Fact]
+	public void ARowOfFourWeaponPickupsIsPlacedAcrossTheRoadAheadOfThePlayer()
+	{
+		Race(1);
+		float playerZ = player.actor.VehicleTransform.position.z;
+		// The pooled pickups not in the row are parked far below the road.
+		WeaponPickup[] row = UnityEngine.Object.FindObjectsOfType<WeaponPickup>().Where(p => p.name.EndsWith("(Clone)") && p.transform.position.y > -100f).ToArray();
+		Assert.Equal(new[] { -8.5f, -3f, 3f, 8.5f }, row.Select(p => p.transform.position.x).OrderBy(x => x));
+		Assert.All(row, p => Assert.InRange(p.transform.position.z - playerZ, 350f, 410f));
+	}
+
+	[Fact]
 	public void HealthAndNitroPickupsTopThePlayerUpAndHideForAWhile()
 	{
 		Race(1);

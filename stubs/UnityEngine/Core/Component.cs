@@ -102,9 +102,10 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>True once OnEnable has run (so false during Awake) and while the behaviour and its object are on.</summary>
 		public bool isActiveAndEnabled
 		{
-			get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
+			get { return m_Running && m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
 		}
 
 		internal override bool IsEnabledFlag { get { return m_Enabled; } }
