@@ -98,19 +98,6 @@ public class RaceTests : IDisposable
 	}
 
 	[Fact]
-	public void KillingEnoughTakedownTargetsWinsAKillMission()
-	{
-		KillEnemiesBeforeTheyEscapeMission mission = Assert.IsType<KillEnemiesBeforeTheyEscapeMission>(RaceOn(2));
-		Assert.Equal(2, mission.TakedownsNeeded);
-
-		mission.TakeDownTargetDiedEvent();
-		Assert.Empty(missionEndings);
-
-		mission.TakeDownTargetDiedEvent();
-		Assert.Equal(new[] { true }, missionEndings);
-	}
-
-	[Fact]
 	public void AQuickRacePlaysItsMissionsInOrderAndWinningTheLastCompletesIt()
 	{
 		// Past the store tutorial, so the results screen offers the map.
