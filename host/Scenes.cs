@@ -103,6 +103,8 @@ namespace Host
 			{
 				Set(audio, clip, new AudioClip(clip, 120f));
 			}
+			// The music source loops its scene's clip: AudioManager starts no next song when one ends.
+			Get<AudioSource>(audio, "musicPlayerAudioSource").loop = true;
 
 			Set(overseer, "generalData", Asset<GeneralDataContainer>("General Data", FillGeneralData));
 			Set(overseer, "gameModeData", Asset<GameModeDataContainer>("Game Mode Data"));
@@ -155,17 +157,22 @@ namespace Host
 			}
 		}
 
-		/// <summary>The garage: the bike, rider and weapon a new save starts with (SavedDataManager.PlayerSave), and a bike and a weapon to buy.</summary>
+		/// <summary>The garage: the bike, rider and weapon a new save starts with (SavedDataManager.PlayerSave), and a bike, a rider and a weapon to buy.</summary>
 		private static void FillGarageData(GarageDataContainer garage)
 		{
 			GarageBike deathMoto = GarageBikeOf(GameScene.BikeModel("Death Moto"));
 			// A second bike, so the garage's wheel has a next one to turn to; its name and price are the host's placeholders.
 			GarageBike secondMoto = GarageBikeOf(GameScene.BikeModel("Second Moto"));
 			secondMoto.BikePrefab.bikeAdditionalInfo.moneyCostToUnlock = 500;
-			RiderAttributes rider = GameScene.RiderModel("Tom");
-			rider.riderAdditionalInfo = rider.gameObject.AddComponent<RiderAdditionalInfo>();
-			GarageRider garageRider = new GarageRider();
-			Set(garageRider, "riderPrefab", rider);
+			GarageRider garageRider = GarageRiderOf(GameScene.RiderModel("Tom"));
+			RiderAttributes rider = garageRider.RiderPrefab;
+			// Tom's base attack (the garage shows attack over 2.8) and two upgrade steps each of attack and HP: the host's placeholders.
+			rider.PlayerAttackMultiple = 1.4f;
+			rider.riderAdditionalInfo.damageUpgradeInfos = new[] { new AttributeUpgrade { amount = 0.7f, price = 100 }, new AttributeUpgrade { amount = 0.7f, price = 200 } };
+			rider.riderAdditionalInfo.healthUpgradeInfos = new[] { new AttributeUpgrade { amount = 50f, price = 100 }, new AttributeUpgrade { amount = 50f, price = 200 } };
+			// A second rider to buy; its name and price are the host's placeholders.
+			GarageRider secondRider = GarageRiderOf(GameScene.RiderModel("Second Rider"));
+			secondRider.RiderPrefab.riderAdditionalInfo.moneyCostToUnlock = 400;
 			GarageWeapon axe = new GarageWeapon();
 			Set(axe, "weaponPrefab", GameScene.MeleeWeapon("Axe"));
 			// The weapon the garage's store tutorial has the player buy: weapon item 1, named "Pipe" (GUISelectionItem), a melee
@@ -174,9 +181,9 @@ namespace Host
 			Set(pipe, "weaponPrefab", GameScene.MeleeWeapon("Pipe"));
 			pipe.WeaponPrefab.moneyCostToUnlock = 300;
 			Set(garage, "selectableBikes", new List<GarageBike> { deathMoto, secondMoto });
-			Set(garage, "selectableRiders", new List<GarageRider> { garageRider });
+			Set(garage, "selectableRiders", new List<GarageRider> { garageRider, secondRider });
 			Set(garage, "selectableWeapons", new List<GarageWeapon> { axe, pipe });
-			foreach (Component prefab in new Component[] { deathMoto.BikePrefab, secondMoto.BikePrefab, rider, axe.WeaponPrefab, pipe.WeaponPrefab })
+			foreach (Component prefab in new Component[] { deathMoto.BikePrefab, secondMoto.BikePrefab, rider, secondRider.RiderPrefab, axe.WeaponPrefab, pipe.WeaponPrefab })
 			{
 				Loaded(prefab.gameObject);
 			}
@@ -211,6 +218,15 @@ namespace Host
 			bike.bikeAdditionalInfo = bike.gameObject.AddComponent<RiderAdditionalInfo>();
 			GarageBike entry = new GarageBike();
 			Set(entry, "bikePrefab", bike);
+			return entry;
+		}
+
+		/// <summary>A garage entry for the rider prefab, which is given its unlock price and upgrade steps holder.</summary>
+		private static GarageRider GarageRiderOf(RiderAttributes rider)
+		{
+			rider.riderAdditionalInfo = rider.gameObject.AddComponent<RiderAdditionalInfo>();
+			GarageRider entry = new GarageRider();
+			Set(entry, "riderPrefab", rider);
 			return entry;
 		}
 

@@ -88,14 +88,14 @@ public class MenuTests
 		Assert.Same(GUIManager.QuickRaceLevelSelectMenu, GUIMenu.CurrentMenu);
 	}
 
-	private static void Press(GUIPopup popup, string buttonField)
+	internal static void Press(GUIPopup popup, string buttonField)
 	{
 		Assert.Same(popup, GUIInputManager.CurrentSelectionLayer.popup);
 		GUIInputManager.SystemSelection.Press(Get<GUIInteractable>(popup, buttonField), true, true);
 	}
 
 	/// <summary>The store tutorial done (it holds the garage to the weapon tab), then the main menu's garage button.</summary>
-	private static GarageDataContainer OpenGarage()
+	internal static GarageDataContainer OpenGarage()
 	{
 		SavedDataManager.playerSave.tutorialStoreViewed = true;
 		Press(GUIManager.MainMenu, "garageButton");
