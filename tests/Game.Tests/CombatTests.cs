@@ -68,6 +68,12 @@ public class CombatTests : IDisposable
 	/// <summary>A tap of the melee button, then the swing clip's events and the blade's trigger on the rider's body.</summary>
 	private void Swing(Actor enemy)
 	{
+		Swing(enemy.RRRiderAttributes.mainBodyCollider);
+	}
+
+	/// <summary>A swing whose blade enters the target's collider.</summary>
+	private void Swing(Collider target)
+	{
 		MeleeCombatScript melee = player.actor.UnchangingElements.myMeleeCombatScript;
 		SwingableMeleeWeapon weapon = (SwingableMeleeWeapon)player.actor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected;
 		Tap(player.rrHUD.meleeAttack_btn);
@@ -75,7 +81,7 @@ public class CombatTests : IDisposable
 		GameObject rider = player.actor.RiderAnim.gameObject;
 		rider.SendMessage("OnWeaponSwingStart");
 		rider.SendMessage(left ? "OnWeaponSwingLeftColliderEnable" : "OnWeaponSwingRightColliderEnable");
-		(left ? weapon.leftSideMeleeCollider : weapon.rightSideMeleeCollider).gameObject.SendMessage("OnTriggerEnter", enemy.RRRiderAttributes.mainBodyCollider);
+		(left ? weapon.leftSideMeleeCollider : weapon.rightSideMeleeCollider).gameObject.SendMessage("OnTriggerEnter", target);
 		rider.SendMessage(left ? "OnEndSwingWeaponLeftAnim" : "OnEndSwingWeaponRightAnim");
 	}
 
@@ -308,5 +314,51 @@ public class CombatTests : IDisposable
 		Boot.Run(0.6f);
 		KillWithSwings(boss);
 		Assert.True(mission.IsMissionWin);
+	}
+
+	/// <summary>Swings at the car's main collider until it is wrecked.</summary>
+	private void Wreck(RRAdvancedCar car)
+	{
+		for (int i = 0; i < 10 && car.RRHealthTracker.isAlive; i++)
+		{
+			Swing(car.GetComponent<Collider>());
+			Boot.Run(0.6f);
+		}
+	}
+
+	[Fact]
+	public void AHostileCarComesOnTheRoadHeldNearThePlayerAndTheAxeWrecksIt()
+	{
+		Race(GameScene.HostileCarMission);
+		RRAdvancedCar car = Assert.Single(RRAdvancedCar.AllActive);
+		Assert.True(car.IsEnemyOfPlayer && car.thisCar.AIController.enabled);
+		// Ahead of the player, its driver's rubber-banding eases it off its starting speed.
+		Assert.InRange(car.thisCar.ForwardSpeed, 1f, car.SpeedOnActuation - 1f);
+		Assert.True(car.thisCar.throttle > 0f);
+
+		RRAdvancedCar died = null;
+		Action<RRAdvancedCar, Actor> onDied = (wreck, killer) => died = killer == player.actor ? wreck : null;
+		AdvancedCarHealthTracker.AdvancedCarDied_Event += onDied;
+		float health = car.RRHealthTracker.CurrentHealth;
+		Swing(car.GetComponent<Collider>());
+		Assert.Equal(health - 40f, car.RRHealthTracker.CurrentHealth, 3);
+		Boot.Run(0.6f);
+		Wreck(car);
+		AdvancedCarHealthTracker.AdvancedCarDied_Event -= onDied;
+		Assert.Same(car, died);
+	}
+
+	[Fact]
+	public void TheTankBossAttacksFromItsCarAndWreckingItWinsTheBossMission()
+	{
+		Race(6);
+		RRAdvancedCar tank = Assert.Single(RRAdvancedCar.AllActive);
+		Assert.True(tank.myTankBossScript.IsTankBossActuated);
+		// Its first attack: the gun (the camera zooms out for it) or missiles at markers ahead of the player.
+		Boot.Run(3f);
+		Assert.True(player.rrCamera.tankBossZoomON || UnityEngine.Object.FindObjectsOfType<MissileiIndicatorController>().Length > 0);
+
+		Wreck(tank);
+		Assert.True(GameMode.Current.CurrentMission.IsMissionWin);
 	}
 }
