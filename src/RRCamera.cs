@@ -51,12 +51,7 @@ public class RRCamera : MonoBehaviour
 		{
 			if (rigCamera == null)
 			{
-				rigCamera = GetComponent<Camera>();
-				if (rigCamera == null)
-				{
-					Camera[] cameras = GetComponentsInChildren<Camera>(true);
-					rigCamera = cameras.Length > 0 ? cameras[0] : null;
-				}
+				rigCamera = GetComponentInChildren<Camera>(true);
 			}
 			return rigCamera;
 		}
@@ -73,12 +68,7 @@ public class RRCamera : MonoBehaviour
 		{
 			if (cameraShake == null)
 			{
-				cameraShake = GetComponent<CameraShakeScriptNoCoroutines>();
-				if (cameraShake == null)
-				{
-					CameraShakeScriptNoCoroutines[] shakes = GetComponentsInChildren<CameraShakeScriptNoCoroutines>(true);
-					cameraShake = shakes.Length > 0 ? shakes[0] : null;
-				}
+				cameraShake = GetComponentInChildren<CameraShakeScriptNoCoroutines>(true);
 			}
 			return cameraShake;
 		}
