@@ -160,7 +160,7 @@ public class CombatTests : IDisposable
 	}
 
 	[Fact]
-	public void APipeBombIsLitThrownAndBlowsUpWhenItsFuseRunsOut()
+	public void APipeBombIsLitThrownAndBlowsUpBesideARiderWhenItsFuseRunsOut()
 	{
 		Race(1);
 		Touch("Pipe Bomb Pickup");
@@ -181,9 +181,13 @@ public class CombatTests : IDisposable
 		Assert.True(thrown.velocity.y > 0f && thrown.velocity.z > player.actor.RRBike.ForwardSpeed - 1f);
 		Assert.Equal("2", player.rrHUD.UI_ammo_Amount.text);
 
-		Boot.Run(2f);
-		Assert.True(fuse == null);
+		// Kept at a rider's bike until it goes off: the blast hurts him and knocks him off.
+		Actor enemy = Riders()[0];
+		float health = enemy.RRHealthTracker.CurrentHealth;
+		Boot.Run(2f, () => fuse == null, () => fuse.transform.position = enemy.VehicleTransform.position + Vector3.right);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<ExplosionScript>());
+		Assert.True(enemy.RRHealthTracker.CurrentHealth < health);
+		Assert.True(enemy.RRBike.IsKnockedOffBike);
 	}
 
 	[Fact]
@@ -314,6 +318,26 @@ public class CombatTests : IDisposable
 		Boot.Run(0.6f);
 		KillWithSwings(boss);
 		Assert.True(mission.IsMissionWin);
+	}
+
+	[Fact]
+	public void TheTankBossGunSweepsAcrossTheRoadAndItsShotsHurtThePlayer()
+	{
+		Race(6);
+		RRAdvancedCar tank = Assert.Single(RRAdvancedCar.AllActive);
+		TankBossScript boss = tank.myTankBossScript;
+		// Its gun alone: no missile goes off near the player.
+		foreach (TankBossScript.AbilityData ability in boss.abilitys)
+		{
+			ability.chanceToPerform = ability.state == TankBossScript.TankBossState.Gun ? 100f : 0f;
+		}
+		boss.DeactuateTankBoss();
+		boss.ActuateTankBoss(tank);
+		float health = player.health.CurrentHealth;
+		// The tank held ahead of the player, as its driver would hold it, while its gun turns and sweeps across him.
+		Vector3 ahead = new Vector3(-3f, -0.5f, 15f);
+		Assert.True(Boot.Run(12f, () => player.health.CurrentHealth < health, () => tank.transform.position = player.actor.VehicleTransform.position + ahead));
+		Assert.Equal(TankBossScript.TankBossState.Gun, boss.currentTankBossState);
 	}
 
 	/// <summary>Swings at the car's main collider until it is wrecked.</summary>

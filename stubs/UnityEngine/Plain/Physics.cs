@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine: rigid bodies, colliders and physics queries (values are kept; nothing is simulated and queries find nothing).
+// Stand-in for the Unity engine: rigid bodies, colliders and physics queries (values are kept and nothing is simulated; OverlapSphere, CheckSphere, Raycast and RaycastAll answer from the enabled colliders' world boxes, the other casts find nothing).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum ForceMode
@@ -303,45 +305,70 @@ namespace UnityEngine
 
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
-		public Collider collider { get { return m_Collider; } }
+		public Collider collider { get { return m_Collider; } internal set { m_Collider = value; } }
 
 		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.GetComponentInParent<Rigidbody>() : null; } }
 
 		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
 	}
 
-	/// <summary>There is no physics world here: every query finds nothing.</summary>
+	/// <summary>
+	/// The queries answer from the world's colliders: those enabled, on active objects whose layer is
+	/// in the mask, each taken as its world box (Collider.bounds); triggers count. A ray does not hit a
+	/// box it starts inside. SphereCastAll and CapsuleCast find nothing.
+	/// </summary>
 	public class Physics
 	{
+		private const int AllLayers = -1;
+
 		private static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
 
 		public static Vector3 gravity { get { return s_Gravity; } set { s_Gravity = value; } }
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = default(RaycastHit);
-			return false;
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
 		{
-			return false;
+			RaycastHit hitInfo;
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 		}
 
+		/// <summary>The nearest hit within the distance.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = default(RaycastHit);
-			return false;
+			bool found = false;
+			foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
+			{
+				if (!found || hit.distance < hitInfo.distance)
+				{
+					hitInfo = hit;
+					found = true;
+				}
+			}
+			return found;
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray)
 		{
-			return new RaycastHit[0];
+			return RaycastAll(ray, Mathf.Infinity, AllLayers);
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
-			return new RaycastHit[0];
+			List<RaycastHit> hits = new List<RaycastHit>();
+			foreach (Collider collider in Colliders(layerMask))
+			{
+				RaycastHit hit;
+				if (HitBox(ray, collider, maxDistance, out hit))
+				{
+					hits.Add(hit);
+				}
+			}
+			return hits.ToArray();
 		}
 
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask)
@@ -357,17 +384,93 @@ namespace UnityEngine
 
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask)
 		{
-			return false;
+			return OverlapSphere(position, radius, layerMask).Length > 0;
 		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius)
 		{
-			return new Collider[0];
+			return OverlapSphere(position, radius, AllLayers);
 		}
 
+		/// <summary>The colliders whose box comes within the radius of the position.</summary>
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
-			return new Collider[0];
+			List<Collider> found = new List<Collider>();
+			foreach (Collider collider in Colliders(layerMask))
+			{
+				if ((collider.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)
+				{
+					found.Add(collider);
+				}
+			}
+			return found.ToArray();
+		}
+
+		/// <summary>The enabled colliders on active objects whose layer is in the mask.</summary>
+		private static IEnumerable<Collider> Colliders(int layerMask)
+		{
+			foreach (GameObject go in Engine.SceneObjects())
+			{
+				if ((layerMask & (1 << go.layer)) == 0 || !go.activeInHierarchy)
+				{
+					continue;
+				}
+				for (int i = 0; i < go.m_Components.Count; i++)
+				{
+					Collider collider = go.m_Components[i] as Collider;
+					if (collider != null && !collider.m_Destroyed && collider.enabled)
+					{
+						yield return collider;
+					}
+				}
+			}
+		}
+
+		/// <summary>Where the ray enters the collider's box within the distance (slab by slab), with the face's normal.</summary>
+		private static bool HitBox(Ray ray, Collider collider, float maxDistance, out RaycastHit hit)
+		{
+			hit = default(RaycastHit);
+			Bounds box = collider.bounds;
+			if (box.Contains(ray.origin))
+			{
+				return false;
+			}
+			Vector3 min = box.min;
+			Vector3 max = box.max;
+			float enter = 0f;
+			float exit = maxDistance;
+			Vector3 normal = Vector3.zero;
+			for (int axis = 0; axis < 3; axis++)
+			{
+				float origin = ray.origin[axis];
+				float direction = ray.direction[axis];
+				if (Mathf.Abs(direction) < 1e-8f)
+				{
+					if (origin < min[axis] || origin > max[axis])
+					{
+						return false;
+					}
+					continue;
+				}
+				float near = ((direction > 0f ? min[axis] : max[axis]) - origin) / direction;
+				float far = ((direction > 0f ? max[axis] : min[axis]) - origin) / direction;
+				if (near > enter)
+				{
+					enter = near;
+					normal = Vector3.zero;
+					normal[axis] = direction > 0f ? -1f : 1f;
+				}
+				exit = Mathf.Min(exit, far);
+				if (enter > exit)
+				{
+					return false;
+				}
+			}
+			hit.point = ray.GetPoint(enter);
+			hit.normal = normal;
+			hit.distance = enter;
+			hit.collider = collider;
+			return true;
 		}
 	}
 }
