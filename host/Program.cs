@@ -19,7 +19,7 @@ namespace Host
 
 		private static bool applicationReported, splashReported, mainMenuReported, resultsReported;
 		private static string sceneReported;
-		private static Mission missionReported;
+		private static Mission missionReported, storeReported;
 
 		/// <summary>Where the game keeps the named save file.</summary>
 		public static string SaveFilePath(string fileName)
@@ -30,15 +30,21 @@ namespace Host
 		/// <summary>What Unity does before the first frame: the scene hook is registered and MainMenu is loaded as the first scene.</summary>
 		public static void Setup()
 		{
+			Setup(RRScene.MainMenu);
+		}
+
+		/// <summary>As Setup, with the given scene loaded first.</summary>
+		public static void Setup(RRScene firstScene)
+		{
 			applicationReported = splashReported = mainMenuReported = resultsReported = false;
 			sceneReported = null;
-			missionReported = null;
+			missionReported = storeReported = null;
 			foreach (string file in SaveFiles)
 			{
 				Console.WriteLine("[host] " + (File.Exists(SaveFilePath(file)) ? "found " : "no ") + file + " in " + Application.persistentDataPath);
 			}
 			Scenes.Register();
-			Engine.LoadFirstScene(RRScene.MainMenu.GetName());
+			Engine.LoadFirstScene(firstScene.GetName());
 		}
 
 		/// <summary>Runs the player loop for the given seconds, at the fixed step.</summary>
@@ -128,6 +134,11 @@ namespace Host
 		private static void ReportRace(string at)
 		{
 			Mission mission = GameMode.Current != null ? GameMode.Current.CurrentMission : null;
+			if (mission != null && mission != storeReported && !mission.IsActuated && GUIManager.StoreMenu.IsShowing)
+			{
+				storeReported = mission;
+				Console.WriteLine(at + "pre-race store up for mission " + mission.ID + " '" + mission.Name + "', waiting for Start");
+			}
 			if (mission != null && mission != missionReported && mission.IsActuated)
 			{
 				missionReported = mission;
@@ -155,11 +166,13 @@ namespace Host
 
 	public static class Program
 	{
-		/// <summary>dotnet run --project host -- [--data DIR] [--race MISSION_ID] [SECONDS]</summary>
+		/// <summary>dotnet run --project host -- [--data DIR] [--race MISSION_ID] [--scene NAME] [--game-mode TYPE] [SECONDS]</summary>
 		public static int Main(string[] args)
 		{
 			float seconds = 10f;
 			int raceMission = 0;
+			RRScene scene = RRScene.MainMenu;
+			GameMode.Type gameMode;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--data" && i + 1 < args.Length)
@@ -170,13 +183,23 @@ namespace Host
 				{
 					i++;
 				}
+				else if (args[i] == "--scene" && i + 1 < args.Length && Enum.TryParse(args[i + 1], out scene))
+				{
+					i++;
+				}
+				else if (args[i] == "--game-mode" && i + 1 < args.Length && Enum.TryParse(args[i + 1], out gameMode))
+				{
+					// The editor's debug setting: the game mode a level opened directly starts in.
+					RRDebug.DefaultGameType = gameMode;
+					i++;
+				}
 				else if (!float.TryParse(args[i], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
 				{
-					Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--race MISSION_ID] [SECONDS]");
+					Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--race MISSION_ID] [--scene NAME] [--game-mode TYPE] [SECONDS]");
 					return 2;
 				}
 			}
-			Boot.Setup();
+			Boot.Setup(scene);
 			if (raceMission > 0)
 			{
 				RaceDriver.Play(raceMission, seconds);

@@ -1,4 +1,4 @@
-// The scenes and assets the game starts with, built in code (no scene files): the Overseer prefab with its managers, data and GUI, the MainMenu scene, and the Game scene (GameScene).
+// The scenes and assets the game starts with, built in code (no scene files): the Overseer prefab with its managers, data and GUI, the OpeningSplash and MainMenu scenes, and the Game scene (GameScene).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -40,6 +40,11 @@ namespace Host
 			{
 				GameScene.Build();
 			}
+			else if (scene == RRScene.OpeningSplash.GetName())
+			{
+				// The splashes are the GUI's (SplashScreenControl); the scene holds only the placeholder.
+				Placeholder().SetActive(true);
+			}
 			else
 			{
 				Debug.LogWarning("The host has no objects for the scene '" + scene + "'.");
@@ -57,12 +62,19 @@ namespace Host
 			Set(cameraManager, "sceneCameraEntries", new List<RRCameraManager.SceneCameraEntry> { new RRCameraManager.SceneCameraEntry { camera = garageCamera } });
 			Loaded(cameras);
 
-			GameObject placeholder = new GameObject("OverseerPlaceholder");
-			placeholder.SetActive(false);
-			Set(placeholder.AddComponent<OverseerPlaceholder>(), "overseerPrefab", overseerPrefab);
+			GameObject placeholder = Placeholder();
 
 			cameras.SetActive(true);
 			placeholder.SetActive(true);
+		}
+
+		/// <summary>The scene's OverseerPlaceholder (inactive): once woken it brings the Overseer in, unless one is already there.</summary>
+		public static GameObject Placeholder()
+		{
+			GameObject placeholder = new GameObject("OverseerPlaceholder");
+			placeholder.SetActive(false);
+			Set(placeholder.AddComponent<OverseerPlaceholder>(), "overseerPrefab", overseerPrefab);
+			return placeholder;
 		}
 
 		private static Overseer BuildOverseerPrefab()

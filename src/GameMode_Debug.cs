@@ -172,8 +172,9 @@ public class GameMode_Debug : GameMode
 		}
 
 		// Gameplay entry is deferred by three frames instead of running inside scene
-		// initialization.
-		MonoBehaviourProxy.ExecuteActionAfterFrames(3, EnterMissionSelection);
+		// initialization. A restart's reload enters it through its own callback instead.
+		if (!IsRestartedMission)
+			MonoBehaviourProxy.ExecuteActionAfterFrames(3, EnterMissionSelection);
 
 		return true;
 	}
