@@ -148,18 +148,27 @@ namespace Host
 					}
 				}
 				Console.WriteLine(at + "mission " + mission.ID + " " + (mission.IsMissionWin ? "won" : "failed") + " after " + mission.MissionTime.ToString("0.00", CultureInfo.InvariantCulture)
-					+ " s of race time" + place + "; results shown (save: " + SavedDataManager.playerSave.MoneyAcquired + " coins, mission progress " + SavedDataManager.playerSave.GetMissionProgressByID(mission.ID) + ")");
+					+ " s of race time" + place + EndlessNote(mission) + "; results shown (save: " + SavedDataManager.playerSave.MoneyAcquired + " coins"
+					+ (mission is EndlessMission ? "" : ", mission progress " + SavedDataManager.playerSave.GetMissionProgressByID(mission.ID)) + ")");
 			}
+		}
+
+		/// <summary>An endless run's distance, kills and reward, for the host's notes (nothing for another mission).</summary>
+		public static string EndlessNote(Mission mission)
+		{
+			EndlessMission run = mission as EndlessMission;
+			return run == null ? "" : ", " + (int)run.distance + " m ridden, " + run.NumKilled + " kills, reward " + (int)run.GetReward();
 		}
 	}
 
 	public static class Program
 	{
-		/// <summary>dotnet run --project host -- [--data DIR] [--race MISSION_ID] [SECONDS]</summary>
+		/// <summary>dotnet run --project host -- [--data DIR] [--race MISSION_ID | --endless] [SECONDS]</summary>
 		public static int Main(string[] args)
 		{
 			float seconds = 10f;
 			int raceMission = 0;
+			bool endless = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--data" && i + 1 < args.Length)
@@ -170,9 +179,13 @@ namespace Host
 				{
 					i++;
 				}
+				else if (args[i] == "--endless")
+				{
+					endless = true;
+				}
 				else if (!float.TryParse(args[i], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
 				{
-					Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--race MISSION_ID] [SECONDS]");
+					Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--race MISSION_ID | --endless] [SECONDS]");
 					return 2;
 				}
 			}
@@ -180,6 +193,10 @@ namespace Host
 			if (raceMission > 0)
 			{
 				RaceDriver.Play(raceMission, seconds);
+			}
+			else if (endless)
+			{
+				RaceDriver.PlayEndless(seconds);
 			}
 			else
 			{

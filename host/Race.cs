@@ -1,4 +1,4 @@
-// The host's part in a race: the engine's trigger messages for mission end zones, and `--race`, which plays a quick race from the main menu as a player would.
+// The host's part in a race: the engine's trigger messages for mission end zones, and `--race` and `--endless`, which play a quick race or an endless run from the main menu as a player would.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,6 +50,7 @@ namespace Host
 	/// `--race &lt;missionId&gt;`: from the main menu, the garage's Ready, the mission on the level map
 	/// and the store's Start are pressed as a player presses them; the phone is held level (the
 	/// bike's own throttle drives) and tilted to follow the road, until the results screen shows.
+	/// `--endless` presses the main menu's endless button and the store's Start, then rides the same way.
 	/// </summary>
 	public static class RaceDriver
 	{
@@ -60,15 +61,31 @@ namespace Host
 		public static bool Play(int missionId, float seconds)
 		{
 			float end = Time.unscaledTime + seconds;
-			if (!ToRace(missionId, seconds))
-			{
-				return false;
-			}
+			return ToRace(missionId, seconds) && Ride(end);
+		}
+
+		/// <summary>From the main menu to the endless run's results screen (or the time's end); true if the results showed.</summary>
+		public static bool PlayEndless(float seconds)
+		{
+			float end = Time.unscaledTime + seconds;
+			return ToEndless(seconds) && Ride(end);
+		}
+
+		/// <summary>From the main menu: the endless button and the store's Start; true once the run goes.</summary>
+		public static bool ToEndless(float seconds)
+		{
+			float end = Time.unscaledTime + seconds;
+			return PressWhenUp(() => GUIManager.MainMenu, "endlessButton", end) && StartFromStore(end - Time.unscaledTime);
+		}
+
+		/// <summary>Rides until the results screen shows or the end; true if it showed.</summary>
+		private static bool Ride(float end)
+		{
 			if (Boot.Run(end - Time.unscaledTime, () => GUIManager.QuickRaceResultsMenu.IsShowing, Steer))
 			{
 				return true;
 			}
-			Console.WriteLine("[host] " + Boot.Now + "the race had not ended when the time was up");
+			Console.WriteLine("[host] " + Boot.Now + "the race had not ended when the time was up" + Boot.EndlessNote(GameMode.Current.CurrentMission));
 			return false;
 		}
 

@@ -18,6 +18,8 @@ namespace Host
 		public static void Register()
 		{
 			DescribeParts();
+			// The project's named layer: the road's colliders, which the road's nodes and the summoners look down onto.
+			LayerMask.SetLayerName(GameScene.RoadLayer, "Collider_Road");
 			menuAnimations = new RuntimeAnimatorController { name = "Menu Animations" };
 			menuAnimations.AddState("None", null, 0f);
 			menuAnimations.AddState("Show", "Show", MenuAnimationLength);
@@ -119,7 +121,7 @@ namespace Host
 			return overseer;
 		}
 
-		/// <summary>The quick race missions: one per row of the MissionData table, in the Game scene.</summary>
+		/// <summary>The quick race missions: one per row of the MissionData table, in the Game scene; the endless run; the road's layer.</summary>
 		private static void FillGeneralData(GeneralDataContainer data)
 		{
 			List<MissionReference> missions = new List<MissionReference>();
@@ -128,6 +130,8 @@ namespace Host
 				missions.Add(new MissionReference(RRScene.Game, row.missionID, "Level " + row.missionID, row.missionType.ToString()));
 			}
 			Set(data, "quickRaceMissions", missions);
+			Set(data, "endlessMission", new MissionReference(RRScene.Game, GameScene.EndlessMissionID, "Endless", "Endless"));
+			Set(data, "roadLayer", GameScene.RoadLayer);
 			Set(data, "playerCameraLayers", new int[4]);
 			GameScene.BuildAssets(data);
 		}
@@ -210,6 +214,10 @@ namespace Host
 				Loaded(item.gameObject);
 			}
 			Set(store, "storeItems", items);
+			// The mission's line on a panel of its own, which an endless run hides.
+			GameObject missionPanel = new GameObject("Mission Panel");
+			missionPanel.transform.SetParent(store.transform, false);
+			Get<UILabel>(store, "missionDescribe").transform.SetParent(missionPanel.transform, false);
 		}
 
 		/// <summary>A garage entry for the bike prefab, which is given its unlock price holder.</summary>
@@ -264,7 +272,7 @@ namespace Host
 			Parts[typeof(SplashScreenControl)] = new[] { "openingSplashes[1]", "mainMenuSplash" };
 			Parts[typeof(PopupTips)] = new[] { "tipsLabel" };
 			Parts[typeof(LoadingScreen)] = new[] { "hintLabel" };
-			Parts[typeof(MainMenu)] = new[] { "garageButton", "quickRaceButton", "optionButton", "iapStoreButton", "onSaleButton", "onSaleCountDownLabel", "playerMoney", "animationList[1]" };
+			Parts[typeof(MainMenu)] = new[] { "garageButton", "quickRaceButton", "endlessButton", "optionButton", "iapStoreButton", "onSaleButton", "onSaleCountDownLabel", "playerMoney", "animationList[1]" };
 			Parts[typeof(OptionMenu)] = new[] { "backButton", "musicButton", "musicCheckMark", "soundButton", "soundCheckMark", "notifitionButton", "notificationCheckMark", "creditButton", "animationList[1]" };
 			Parts[typeof(DailyBonusMenu)] = new[] { "closeButton" };
 			Parts[typeof(IAPMenu)] = new[] { "iapItems[" + DataManager.GetIAPItemDataList().Count + "]", "playerMoney", "BackButton", "animationList[1]" };
@@ -284,7 +292,7 @@ namespace Host
 			Parts[typeof(PauseMenu)] = new[] { "retryButton", "resumeButton", "mapButton", "closeButton", "musicButton", "musicCheckMark", "soundButton", "soundCheckMark", "animationList[1]" };
 			Parts[typeof(QuickRaceResultsMenu)] = new[] { "resultEntryTemplate", "grid", "winTexture", "failTexture", "nextButton", "retryButton", "mapButton", "menuButtton_Normal",
 				"iapStoreButton", "playerMoney", "normalMode", "endlessMode", "distanceLabel", "killNumbersLabel", "rewardLabel", "menuButton_Endless", "retryButton_EndLess",
-				"background", "tutorialIcon", "buttonSprite_ForTutorial", "animationList_NormalMode[3]", "animationList_EndlessMode[1]", All };
+				"background", "tutorialIcon", "buttonSprite_ForTutorial", "animationList_NormalMode[3]", "animationList_EndlessMode[3]", All };
 			Parts[typeof(GUIQuickRaceResultsEntry)] = new[] { "racerNameLabel", "finishPositionLabel", "finishPositionSprite", "finishTimeLabel", "playerNumberLabel", "bestLabel" };
 			Parts[typeof(RateMenu)] = new[] { "rateButton", "closeButton", "animationList[1]" };
 			Parts[typeof(CreditDialog)] = new[] { "closeButton" };

@@ -57,6 +57,15 @@ public class BikeSelectionMenu : GUIMenu
 	/// </summary>
 	public void StartGame()
 	{
+		StartGame(null);
+	}
+
+	/// <summary>
+	/// As StartGame; given a mission, the quick race plays that mission alone and its level is
+	/// loaded at once, without the level map.
+	/// </summary>
+	public void StartGame(MissionReference mission)
+	{
 		if (!GameMode.IsCurrentPlaythroughInitialized)
 		{
 			GameMode.SetCurrentGameMode(GameMode.Type.QuickRace);
@@ -70,7 +79,13 @@ public class BikeSelectionMenu : GUIMenu
 
 		onHideCallback = null;
 		HideGUIPopup();
-		GUIManager.QuickRaceLevelSelectMenu.Show(EnterChosenLevel);
+		if (mission == null)
+		{
+			GUIManager.QuickRaceLevelSelectMenu.Show(EnterChosenLevel);
+			return;
+		}
+		((RRGameMode_QuickRace)GameMode.Current).SetMissionSequence(new[] { mission });
+		EnterChosenLevel();
 	}
 
 	protected override void BackClicked()

@@ -4,8 +4,9 @@ using UnityEngine;
 using DG.Tweening;
 
 /// <summary>
-/// The title menu: the garage, a quick race with the bike, rider and weapon in use, the options,
-/// the coin store and, while one runs, the limited-time offer with its countdown. Back asks to quit.
+/// The title menu: the garage, a quick race or an endless run with the bike, rider and weapon in
+/// use, the options, the coin store and, while one runs, the limited-time offer with its countdown.
+/// Back asks to quit.
 /// </summary>
 public class MainMenu : GUIMenu
 {
@@ -16,6 +17,10 @@ public class MainMenu : GUIMenu
 	[SerializeField]
 	[Tooltip("Goes to the quick race level map with the bike, rider and weapon in use")]
 	private GUIInteractable quickRaceButton;
+
+	[SerializeField]
+	[Tooltip("Starts an endless run with the bike, rider and weapon in use")]
+	private GUIInteractable endlessButton;
 
 	[SerializeField]
 	[Tooltip("Opens the options popup")]
@@ -48,6 +53,7 @@ public class MainMenu : GUIMenu
 
 		garageButton.onClick = GarageButtonClick;
 		quickRaceButton.onClick = QuickRaceButtonClick;
+		endlessButton.onClick = EndlessButtonClick;
 		optionButton.onClick = () => GUIManager.OptionMenu.Show();
 		iapStoreButton.onClick = () => GUIManager.IAPMenu.Show();
 		onSaleButton.onClick = () => GUIManager.OnSaleMenu.Show(onSaleCountDownLabel.text);
@@ -148,6 +154,12 @@ public class MainMenu : GUIMenu
 	{
 		HideGUIPopup();
 		GUIManager.BikeSelectionMenu.StartGame();
+	}
+
+	private void EndlessButtonClick()
+	{
+		HideGUIPopup();
+		GUIManager.BikeSelectionMenu.StartGame(Manager<Overseer>.Instance.GeneralData.EndlessMission);
 	}
 
 	private void UpdateOnSaleCountDown(int hour, int minute, int second)
