@@ -60,6 +60,7 @@ public class EndlessMission : Mission
 		if (IsActuated && !HasMissionEnded)
 		{
 			NumKilled++;
+			GameMode.Current.Player.rrHUD.UpdateTakeDownKills_EndlessMode(NumKilled);
 		}
 	}
 
@@ -68,6 +69,10 @@ public class EndlessMission : Mission
 		distance = 0f;
 		NumKilled = 0;
 		hasLastPlayerPosition = false;
+		// The HUD shows the kill count in place of the race place.
+		RRHUD hud = GameMode.Current.Player.rrHUD;
+		hud.UpdateEndlessHUD();
+		hud.UpdateTakeDownKills_EndlessMode(0);
 
 		SceneManager sceneManager = Manager<SceneManager>.Instance;
 		if (sceneManager != null && sceneManager.roadManager != null)

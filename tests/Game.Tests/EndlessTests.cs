@@ -53,6 +53,8 @@ public class EndlessTests : IDisposable
 		// A kill counts, and the endless rider comes back on the road a while after it.
 		Assert.True(rider.RRHealthTracker.DamageDealtAttempt(1000f, player.actor.gameObject, rider.RRRiderAttributes.mainBodyCollider, WeaponOf(player.actor)));
 		Assert.Equal(1, run.NumKilled);
+		Assert.True(player.rrHUD.UI_EndlessKillNumber.gameObject.activeSelf);
+		Assert.Equal("1", player.rrHUD.UI_EndlessKillNumber.text);
 		Assert.True(Boot.Run(15f, () => rider.IsParticipantActuated && rider.RRHealthTracker.isAlive, null));
 
 		int coins = SavedDataManager.playerSave.MoneyAcquired;
