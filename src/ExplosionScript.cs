@@ -109,7 +109,7 @@ public class ExplosionScript : MonoBehaviour
                         //prevent player to be hitted by bomb
                         if (actorHealthTracker.AssociatedActor.IsPlayer &&
                             (ignorePlayer ||
-                            (actorHealthTracker.AssociatedActor.VehicleTransform.position - transform.position).sqrMagnitude > 25f) || ignoreBoss)
+                            (actorHealthTracker.AssociatedActor.VehicleTransform.position - transform.position).sqrMagnitude > 25f) || ignoreBoss && actorHealthTracker.AssociatedActor.actorAISettings.isBoss)
                         {
                             continue;
                         }

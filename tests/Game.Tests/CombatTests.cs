@@ -8,9 +8,10 @@ using Xunit;
 
 /// <summary>
 /// Combat in the host's races (from the main menu through the garage and the level map): the HUD's
-/// nitro, melee, ranged and reposition buttons, the road's pickups, kills and their rewards, the
-/// player's death, and the takedown and boss missions. What Unity's animator and physics would send
-/// (a swing's clip events, trigger entries) is sent here.
+/// nitro, melee, ranged and reposition buttons, the road's pickups and the player's weapons, kills
+/// and their rewards, the player's death, the takedown and boss missions, a rider's gun and the
+/// boss's explosives. What Unity's animator and physics would send (a swing's clip events, trigger
+/// entries, a collision) is sent here.
 /// </summary>
 public class CombatTests : IDisposable
 {
@@ -58,11 +59,17 @@ public class CombatTests : IDisposable
 		Press(button, EventTriggerType.PointerUp);
 	}
 
-	/// <summary>What touched the trigger: the player's bike.</summary>
+	/// <summary>The player's bike, which sets off triggers (a pickup, a zone or a mine) as it comes in.</summary>
+	private Collider PlayerBike
+	{
+		get { return player.actor.UnchangingElements.GetComponent<Collider>(); }
+	}
+
+	/// <summary>What touched the trigger (a pickup beside the road or in a row): the player's bike.</summary>
 	private void Touch(string pickupName)
 	{
-		PickupBase pickup = UnityEngine.Object.FindObjectsOfType<PickupBase>().First(p => p.name == pickupName);
-		pickup.gameObject.SendMessage("OnTriggerEnter", player.actor.UnchangingElements.GetComponent<Collider>());
+		PickupBase pickup = UnityEngine.Object.FindObjectsOfType<PickupBase>().First(p => p.name.StartsWith(pickupName));
+		pickup.gameObject.SendMessage("OnTriggerEnter", PlayerBike);
 	}
 
 	/// <summary>A tap of the melee button, then the swing clip's events and the blade's trigger on the rider's body.</summary>
@@ -140,23 +147,64 @@ public class CombatTests : IDisposable
 		Assert.Single(player.actor.UnchangingElements.myWeaponSelectScript.slotOneWeaponsList);
 	}
 
+	/// <summary>A picked-up weapon, drawn with the rider's bike in its target zone; it is ready to fire once drawn.</summary>
+	private WeaponBase Draw(string pickupName, Actor enemy)
+	{
+		WeaponSelector weapons = player.actor.UnchangingElements.myWeaponSelectScript;
+		Touch(pickupName);
+		weapons.DetectZoneForAIProjectileWeapons.gameObject.SendMessage("OnTriggerEnter", enemy.UnchangingElements.GetComponent<Collider>());
+		Boot.Run(0.6f);
+		return weapons.currentWeaponSelected;
+	}
+
 	[Fact]
 	public void APickedUpGunAimsItselfAtARiderAheadAndShootsHim()
 	{
 		Race(1);
 		Actor enemy = Riders()[0];
-		WeaponSelector weapons = player.actor.UnchangingElements.myWeaponSelectScript;
-		Touch("Gun Pickup");
-		Assert.IsType<RayTraceProjectileWeapon>(weapons.currentWeaponSelected);
+		Assert.IsType<RayTraceProjectileWeapon>(Draw("Gun Pickup", enemy));
 		Assert.Equal("10", player.rrHUD.UI_ammo_Amount.text);
-
-		// The rider's bike comes into the gun's target zone; the gun is ready once drawn.
-		weapons.DetectZoneForAIProjectileWeapons.gameObject.SendMessage("OnTriggerEnter", enemy.UnchangingElements.GetComponent<Collider>());
-		Boot.Run(0.6f);
 		float health = enemy.RRHealthTracker.CurrentHealth;
 		Tap(player.rrHUD.rangedAttack_btn);
 		Assert.Equal(health - 20f, enemy.RRHealthTracker.CurrentHealth, 3);
 		Assert.Equal("9", player.rrHUD.UI_ammo_Amount.text);
+	}
+
+	[Fact]
+	public void AShotgunShotHurtsARiderAndTheShotgunEjectsItsShellOnceCocked()
+	{
+		Race(1);
+		Actor enemy = Riders()[0];
+		Assert.IsType<PlayerShotgunCombatController>(Draw("Shotgun Pickup", enemy).GetComponent<PlayerCombatController>());
+		float health = enemy.RRHealthTracker.CurrentHealth;
+		Tap(player.rrHUD.rangedAttack_btn);
+		Assert.Equal(health - 45f, enemy.RRHealthTracker.CurrentHealth, 3);
+		Assert.Equal("5", player.rrHUD.UI_ammo_Amount.text);
+		Boot.Run(1f);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Rigidbody>(), body => body.name.StartsWith("Shotgun Shell"));
+	}
+
+	[Fact]
+	public void TheMissileLauncherLaunchesAMissileThatBlowsUpOnTheRiderItHits()
+	{
+		Race(1);
+		Actor enemy = Riders()[0];
+		Draw("Missile Launcher Pickup", enemy);
+		Tap(player.rrHUD.rangedAttack_btn);
+		Missile missile = Assert.Single(UnityEngine.Object.FindObjectsOfType<Missile>());
+		Assert.True(missile.MissileLaunched);
+		Assert.Equal("2", player.rrHUD.UI_ammo_Amount.text);
+		Vector3 launched = missile.transform.position;
+		Boot.Run(0.2f);
+		Assert.True(Vector3.Distance(missile.transform.position, launched) > 5f);
+
+		// It reaches the rider: physics reports the collision, the blast hurts him and knocks him off.
+		float health = enemy.RRHealthTracker.CurrentHealth;
+		missile.transform.position = enemy.VehicleTransform.position + Vector3.back;
+		missile.gameObject.SendMessage("OnCollisionEnter", new Collision(enemy.UnchangingElements.gameObject, enemy.RRBike.BikeRigidbody));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<ExplosionScript>());
+		Assert.True(enemy.RRHealthTracker.CurrentHealth < health);
+		Assert.True(enemy.RRBike.IsKnockedOffBike);
 	}
 
 	[Fact]
@@ -185,6 +233,33 @@ public class CombatTests : IDisposable
 		Actor enemy = Riders()[0];
 		float health = enemy.RRHealthTracker.CurrentHealth;
 		Boot.Run(2f, () => fuse == null, () => fuse.transform.position = enemy.VehicleTransform.position + Vector3.right);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<ExplosionScript>());
+		Assert.True(enemy.RRHealthTracker.CurrentHealth < health);
+		Assert.True(enemy.RRBike.IsKnockedOffBike);
+	}
+
+	[Fact]
+	public void C4StuckOnARiderBesideThePlayerBlowsUpWhenItsCountdownEnds()
+	{
+		Race(1);
+		Actor enemy = Riders()[0];
+		Touch("C4 Pickup");
+		WeaponBase c4 = player.actor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected;
+		Assert.Equal(WeaponBase.WeaponType.C4Explosive, c4.TypeOfWeapon);
+
+		// A tap swings the hand; its clip turns the hand's trigger on, which comes onto the rider's body.
+		Tap(player.rrHUD.rangedAttack_btn);
+		GameObject rider = player.actor.RiderAnim.gameObject;
+		rider.SendMessage("OnAttachStickyStart");
+		Collider hand = c4.GetComponentsInChildren<StickyBombCollider>().Select(s => s.GetComponent<Collider>()).Single(c => c.enabled);
+		hand.gameObject.SendMessage("OnTriggerEnter", enemy.RRRiderAttributes.mainBodyCollider);
+		rider.SendMessage("OnAttachStickyEnd");
+		PipebombAndC4CountDownAndFuse stuck = Assert.Single(UnityEngine.Object.FindObjectsOfType<PipebombAndC4CountDownAndFuse>(), f => f.remainingTimeOnCountdown > 0f);
+		Assert.Same(enemy.RRRiderAttributes.transform, stuck.transform.parent);
+		Assert.Equal("2", player.rrHUD.UI_ammo_Amount.text);
+
+		float health = enemy.RRHealthTracker.CurrentHealth;
+		Assert.True(Boot.Run(4f, () => stuck == null, null));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<ExplosionScript>());
 		Assert.True(enemy.RRHealthTracker.CurrentHealth < health);
 		Assert.True(enemy.RRBike.IsKnockedOffBike);
@@ -338,6 +413,82 @@ public class CombatTests : IDisposable
 		Vector3 ahead = new Vector3(-3f, -0.5f, 15f);
 		Assert.True(Boot.Run(12f, () => player.health.CurrentHealth < health, () => tank.transform.position = player.actor.VehicleTransform.position + ahead));
 		Assert.Equal(TankBossScript.TankBossState.Gun, boss.currentTankBossState);
+	}
+
+	[Fact]
+	public void ARiderWithAGunShootsThePlayerBesideHimOnceHeHasAimedLongEnough()
+	{
+		Race(GameScene.GunRiderMission);
+		Actor rider = Riders().Single(r => r.UnchangingElements.myWeaponSelectScript.currentWeaponSelected is RayTraceProjectileWeapon);
+		// The player's bike comes into the rider's target zone; the rider is held beside him.
+		rider.UnchangingElements.myWeaponSelectScript.DetectZoneForAIProjectileWeapons.gameObject.SendMessage("OnTriggerEnter", PlayerBike);
+		float health = player.health.CurrentHealth;
+		Assert.True(Boot.Run(10f, () => player.health.CurrentHealth < health, () => rider.VehicleTransform.position = player.actor.VehicleTransform.position + Vector3.right * 3f));
+		Assert.Equal(health - 8f, player.health.CurrentHealth, 3);
+	}
+
+	/// <summary>Into the boss mission with the tank's attacks stopped, the boss turned to the ability that arms the named weapon.</summary>
+	private Actor BossWith(string weaponName)
+	{
+		Race(6);
+		Assert.Single(RRAdvancedCar.AllActive).myTankBossScript.DeactuateTankBoss();
+		Actor boss = Assert.Single(Riders());
+		AIBossController ai = boss.aiBossController;
+		AIBossController.AbilityData ability = ai.abilitys.Single(a => a.weaponName == weaponName);
+		ability.chanceToPerform = 100f;
+		ai.abilitys = ai.abilitys.OrderBy(a => a != ability).ToArray();
+		ai.DeactuateAIBoss();
+		ai.ActuateAIBoss();
+		Assert.Equal(weaponName, boss.UnchangingElements.myWeaponSelectScript.currentWeaponSelected.WeaponName);
+		return boss;
+	}
+
+	[Fact]
+	public void TheBossLightsAPipeBombBesideThePlayerDropsItAndItsBlastHurtsHim()
+	{
+		Actor boss = BossWith("PipeBomb_ForBoss");
+		AIPipeBombCombatController bomb = boss.UnchangingElements.myWeaponSelectScript.currentWeaponSelected.GetComponent<AIPipeBombCombatController>();
+		// The player's bike comes into the boss's bomb detector; the boss lights a bomb once riding fast enough.
+		boss.RRAIBikeController.pipeBombDetectorScript.gameObject.SendMessage("OnTriggerEnter", PlayerBike);
+		Assert.True(Boot.Run(5f, () => bomb.IsACopyOfThePhysicalWeaponInHand, () => boss.VehicleTransform.position = player.actor.VehicleTransform.position + Vector3.right * 3f));
+		PipebombAndC4CountDownAndFuse fuse = Assert.Single(UnityEngine.Object.FindObjectsOfType<PipebombAndC4CountDownAndFuse>(), f => f.remainingTimeOnCountdown > 0f);
+		// The clip's drop event lets go; the bomb is kept beside the player until it goes off.
+		boss.RiderAnim.gameObject.SendMessage("OnDropBombAnim");
+		Assert.Null(fuse.transform.parent);
+		float health = player.health.CurrentHealth;
+		Assert.True(Boot.Run(3f, () => fuse == null, () => fuse.transform.position = player.actor.VehicleTransform.position + Vector3.right));
+		Assert.Equal(health - 20f, player.health.CurrentHealth, 3);
+		Assert.True(player.actor.RRBike.IsKnockedOffBike);
+		Assert.False(boss.RRBike.IsKnockedOffBike);
+	}
+
+	[Fact]
+	public void TheBossThrowsGrenadesIntoTheLanesAheadOfThePlayerAndTheirBlastsHurtHim()
+	{
+		Actor boss = BossWith("Grenade");
+		float health = player.health.CurrentHealth;
+		// Held 20 behind the player, within the throwing range.
+		Assert.True(Boot.Run(5f, () => player.health.CurrentHealth < health, () => boss.VehicleTransform.position = player.actor.VehicleTransform.position + Vector3.back * 20f));
+		// Three went off, into three of the four lanes (each marked first); 15 for each blast beside him.
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<ExplosionScript>().Length);
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<GrenadeIndicatorController>().Select(marker => marker.transform.position.x).Distinct().Count());
+		Assert.Contains(health - player.health.CurrentHealth, new[] { 15f, 30f });
+	}
+
+	[Fact]
+	public void TheBossLaysMinesOnTheRoadAheadAndOneBlowsUpUnderThePlayer()
+	{
+		BossWith("Landmine");
+		Assert.True(Boot.Run(3f, () => UnityEngine.Object.FindObjectsOfType<Landmine>().Length == 2, null));
+		Landmine[] mines = UnityEngine.Object.FindObjectsOfType<Landmine>();
+		Assert.All(mines, mine => Assert.True(mine.transform.position.z > player.actor.VehicleTransform.position.z + 20f));
+		Landmine mine = mines[0];
+		float health = player.health.CurrentHealth;
+		// The player's bike rides into it.
+		mine.transform.position = player.actor.VehicleTransform.position;
+		mine.gameObject.SendMessage("OnTriggerEnter", PlayerBike);
+		Assert.Equal(health - 15f, player.health.CurrentHealth, 3);
+		Assert.True(player.actor.RRBike.IsKnockedOffBike);
 	}
 
 	/// <summary>Swings at the car's main collider until it is wrecked.</summary>
