@@ -179,12 +179,6 @@ namespace UnityEngine
 			s_ScriptableObjects.Add(scriptableObject);
 		}
 
-		/// <summary>Every GameObject in creation order, destroyed ones until the end of the frame (callers check m_Destroyed and activeInHierarchy).</summary>
-		internal static List<GameObject> AllGameObjects
-		{
-			get { return s_GameObjects; }
-		}
-
 		/// <summary>Every live GameObject in creation order (prefabs included; callers check activeInHierarchy).</summary>
 		internal static IEnumerable<GameObject> SceneObjects()
 		{

@@ -407,27 +407,23 @@ namespace UnityEngine
 		}
 
 		/// <summary>The enabled colliders on active objects whose layer is in the mask.</summary>
-		private static List<Collider> Colliders(int layerMask)
+		private static IEnumerable<Collider> Colliders(int layerMask)
 		{
-			List<Collider> found = new List<Collider>();
-			List<GameObject> all = Engine.AllGameObjects;
-			for (int i = 0; i < all.Count; i++)
+			foreach (GameObject go in Engine.SceneObjects())
 			{
-				GameObject go = all[i];
-				if ((layerMask & (1 << go.layer)) == 0 || go.m_Destroyed || !go.activeInHierarchy)
+				if ((layerMask & (1 << go.layer)) == 0 || !go.activeInHierarchy)
 				{
 					continue;
 				}
-				for (int j = 0; j < go.m_Components.Count; j++)
+				for (int i = 0; i < go.m_Components.Count; i++)
 				{
-					Collider collider = go.m_Components[j] as Collider;
+					Collider collider = go.m_Components[i] as Collider;
 					if (collider != null && !collider.m_Destroyed && collider.enabled)
 					{
-						found.Add(collider);
+						yield return collider;
 					}
 				}
 			}
-			return found;
 		}
 
 		/// <summary>Where the ray enters the collider's box within the distance (slab by slab), with the face's normal.</summary>
