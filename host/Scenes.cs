@@ -111,6 +111,7 @@ namespace Host
 			}
 			Set(overseer, "guiRoot", gui);
 			FillStore(gui.GetComponentInChildren<StoreMenu>(true));
+			MenuLayout.LayOut(gui, Get<GUICamera>(guiManager, "guiCamera").Camera);
 
 			AudioManager audio = root.GetComponentInChildren<AudioManager>(true);
 			foreach (string clip in new[] { "mainMenuMusicClip", "desertDaySceneMusicClip", "urbanDaySceneMusicClip", "urbanNightSceneMusicClip" })
@@ -144,6 +145,7 @@ namespace Host
 			Set(data, "quickRaceMissions", missions);
 			Set(data, "endlessMission", new MissionReference(RRScene.Game, GameScene.EndlessMissionID, "Endless", "Endless"));
 			Set(data, "roadLayer", GameScene.RoadLayer);
+			Set(data, "guiLayer", MenuLayout.GUILayer);
 			Set(data, "playerCameraLayers", new int[4]);
 			GameScene.BuildAssets(data);
 		}
@@ -294,6 +296,8 @@ namespace Host
 			// The garage region: its tabs, info and icon panels, ready banner and shared parts (selection wheel, slider, buy button...).
 			Parts[typeof(GUIPlayerJoinRegion)] = new[] { All };
 			Parts[typeof(GUIInteractable)] = new string[0];
+			// A slider's arrows are buttons of their own beside its track.
+			Parts[typeof(GUISlider)] = new[] { "leftArrowButton", "rightArrowButton", All };
 			Parts[typeof(GUIAnimator)] = new string[0];
 			Parts[typeof(QuickRaceLevelSelectMenu)] = new[] { "listItemTemplate", "scenePreviewTexture", "lockSprite", "missionDescriptionLabel",
 				"levelNodePoints[" + DataManager.GetMissionDataList().Count + "]", "BackButton", "scrollView", "playerMoney", "iapStoreButton" };

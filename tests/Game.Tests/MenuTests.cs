@@ -88,6 +88,59 @@ public class MenuTests
 		Assert.Same(GUIManager.QuickRaceLevelSelectMenu, GUIMenu.CurrentMenu);
 	}
 
+	[Fact]
+	public void AClickOnTheGarageButtonOpensTheGarageAndAPressThatMovesOffItClicksNothing()
+	{
+		SavedDataManager.playerSave.tutorialStoreViewed = true;
+		Vector3 garageButton = ScreenPoint(Get<GUIInteractable>(GUIManager.MainMenu, "garageButton").transform.position);
+		Input.SetMousePosition(garageButton);
+		Host.Boot.Run(0.05f);
+		Input.SetMouseButton(0, true);
+		Host.Boot.Run(0.05f);
+		Input.SetMousePosition(garageButton + new Vector3(0f, 100f, 0f));
+		Host.Boot.Run(0.05f);
+		Input.SetMouseButton(0, false);
+		Host.Boot.Run(1f);
+		Assert.False(GUIManager.BikeSelectionMenu.IsShowing);
+
+		Click(garageButton);
+		Host.Boot.Run(1f);
+
+		Assert.True(GUIManager.BikeSelectionMenu.IsShowing);
+	}
+
+	[Fact]
+	public void APressOnTheRightEndOfTheGaragesSliderSelectsTheLastBike()
+	{
+		SavedDataManager.playerSave.usedBike = "Death Moto";
+		GarageDataContainer garage = OpenGarage();
+		GUIPlayerJoinRegion.SharedState shared = GUIManager.BikeSelectionMenu.playerRegion.sharedState;
+		Bounds track = shared.slider.selectionCollider.bounds;
+
+		Click(ScreenPoint(track.center + new Vector3(track.extents.x - 5f, 0f, 0f)));
+
+		Assert.Equal(garage.SelectableBikes.Count - 1, shared.selectionWheel.SelectedBikeIndex);
+	}
+
+	/// <summary>Where the GUI camera shows the world point on the screen, in pixels.</summary>
+	private static Vector3 ScreenPoint(Vector3 world)
+	{
+		Camera camera = GUIManager.GUICamera.Camera;
+		Vector3 viewport = camera.WorldToViewportPoint(world);
+		return new Vector3(viewport.x * camera.pixelWidth, viewport.y * camera.pixelHeight, 0f);
+	}
+
+	/// <summary>The mouse moved to the screen point, then its button pressed and released there, a frame each.</summary>
+	private static void Click(Vector3 screenPoint)
+	{
+		Input.SetMousePosition(screenPoint);
+		Host.Boot.Run(0.05f);
+		Input.SetMouseButton(0, true);
+		Host.Boot.Run(0.05f);
+		Input.SetMouseButton(0, false);
+		Host.Boot.Run(0.05f);
+	}
+
 	internal static void Press(GUIPopup popup, string buttonField)
 	{
 		Assert.Same(popup, GUIInputManager.CurrentSelectionLayer.popup);
