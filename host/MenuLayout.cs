@@ -31,7 +31,6 @@ namespace Host
 		/// <summary>The GUI's objects go on the GUI layer and its popups are laid out in view of the camera, which GUIManager keeps at the GUI's origin.</summary>
 		public static void LayOut(GameObject gui, Camera camera)
 		{
-			LayerMask.SetLayerName(GUILayer, "UI");
 			foreach (Transform t in gui.GetComponentsInChildren<Transform>(true))
 			{
 				t.gameObject.layer = GUILayer;

@@ -20,6 +20,8 @@ namespace Host
 			DescribeParts();
 			// The project's named layer: the road's colliders, which the road's nodes and the summoners look down onto.
 			LayerMask.SetLayerName(GameScene.RoadLayer, "Collider_Road");
+			// The menus' layer (MenuLayout).
+			LayerMask.SetLayerName(MenuLayout.GUILayer, "UI");
 			menuAnimations = new RuntimeAnimatorController { name = "Menu Animations" };
 			menuAnimations.AddState("None", null, 0f);
 			menuAnimations.AddState("Show", "Show", MenuAnimationLength);

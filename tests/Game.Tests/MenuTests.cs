@@ -93,13 +93,7 @@ public class MenuTests
 	{
 		SavedDataManager.playerSave.tutorialStoreViewed = true;
 		Vector3 garageButton = ScreenPoint(Get<GUIInteractable>(GUIManager.MainMenu, "garageButton").transform.position);
-		Input.SetMousePosition(garageButton);
-		Host.Boot.Run(0.05f);
-		Input.SetMouseButton(0, true);
-		Host.Boot.Run(0.05f);
-		Input.SetMousePosition(garageButton + new Vector3(0f, 100f, 0f));
-		Host.Boot.Run(0.05f);
-		Input.SetMouseButton(0, false);
+		Click(garageButton, garageButton + new Vector3(0f, 100f, 0f));
 		Host.Boot.Run(1f);
 		Assert.False(GUIManager.BikeSelectionMenu.IsShowing);
 
@@ -130,12 +124,14 @@ public class MenuTests
 		return new Vector3(viewport.x * camera.pixelWidth, viewport.y * camera.pixelHeight, 0f);
 	}
 
-	/// <summary>The mouse moved to the screen point, then its button pressed and released there, a frame each.</summary>
-	private static void Click(Vector3 screenPoint)
+	/// <summary>The mouse moved to the screen point and its button pressed there, then moved to the release point (the same one when not given) and released, a frame each.</summary>
+	private static void Click(Vector3 screenPoint, Vector3? releasePoint = null)
 	{
 		Input.SetMousePosition(screenPoint);
 		Host.Boot.Run(0.05f);
 		Input.SetMouseButton(0, true);
+		Host.Boot.Run(0.05f);
+		Input.SetMousePosition(releasePoint ?? screenPoint);
 		Host.Boot.Run(0.05f);
 		Input.SetMouseButton(0, false);
 		Host.Boot.Run(0.05f);
