@@ -86,6 +86,7 @@ public class AIBossController : MonoBehaviour {
         }
         IsAIBossActuated = false;
         enabled = false;
+        StopAllCoroutines();
     }
 
     /// <summary>
