@@ -282,9 +282,9 @@ public class AIDrivingSpeedCalculator {
             float behindFactor = aiBikeController == null ? aiDataContainer.MagnetingBehindFactorAdvancedCars : aiDataContainer.MagnetingBehindFactor;
             speedModifier = isTargetBikeInFrontOfUs == true ? inFrontFactor : behindFactor;
 
-            // This reads nearestPlayer.actor, so it depends on nearestPlayer being non-null
+            // This reads the nearest player's road position, whatever the magnet target is,
             // whenever the stay-in-front setting is on.
-            if (aiBikeController != null && aiBikeController.RRActor.actorAISettings.StayInFrontNearestPlayer && aiBikeController.RRActor.RRRoadPosition.NextNodeIndex+2 > nearestPlayer.actor.RRRoadPosition.NextNodeIndex) {
+            if (aiBikeController != null && aiBikeController.RRActor.actorAISettings.StayInFrontNearestPlayer && aiBikeController.RRActor.RRRoadPosition.NextNodeIndex+2 > this.nearestPlayer.actor.RRRoadPosition.NextNodeIndex) {
                 speedModifier += aiBikeController == null ? aiDataContainer.StayInFrontPlayerMagnetingModifierAdvancedCars : aiDataContainer.StayInFrontPlayerMagnetingModifier;
             }
 
