@@ -67,7 +67,11 @@ public class AIGrenadeCombatComtroller : AICombatControllerBase {
         if (targetTransform != null && sqrMagnitude <= ThrowableWeapon.maxThrowRange * ThrowableWeapon.maxThrowRange && sqrMagnitude >= 15 * 15 && Time.time > momentOfLastThrow + ThrowableWeapon.MinTimeBetweenThrow + ThrowableWeapon.WarmingTime && FireRound > 0) {
             // This should be called from the ride anim script, just after the "grenade in hand" animation, so we have some windup.
 
+            float momentBeforeAttempt = momentOfLastThrow;
             AttemptToThrowGrenade(targetTransform);
+            if (momentOfLastThrow == momentBeforeAttempt) {
+                return;
+            }
             FireRound--;
             // The completion event is raised once, fireCompleteDelay seconds after the last round.
             if (FireRound == 0 && fireCompleteEvent != null) {
