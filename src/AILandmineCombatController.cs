@@ -51,7 +51,8 @@ public class AILandmineCombatController : AICombatControllerBase {
             // plus WarmingTime.
             if ((targetTransform.position - associatedActor.VehicleTransform.position).sqrMagnitude <= ThrowableWeapon.maxThrowRange * ThrowableWeapon.maxThrowRange
                     && Time.time > momentOfLastThrow + ThrowableWeapon.MinTimeBetweenThrow + ThrowableWeapon.WarmingTime
-                    && FireRound > 0) {
+                    && FireRound > 0
+                    && associatedActor.currentCapabilityState == Actor.CapabilityState.NORMAL) {
                 // This should be called from the ride anim script, just after the "grenade in hand" animation, so we have some windup.
 
                 AttemptToThrowGrenade(targetTransform);
