@@ -483,7 +483,7 @@ public class AIProjectileWeaponCombatController : AICombatControllerBase
 		//Shoot out a raycast to see if we hit anything and what to do about it
 		RaycastHit myBulletRaycastHit;
 
-		if( Physics.Raycast(myProjectileWeapon.WeaponTip.position, vectorToTarget, out myBulletRaycastHit ,myRayTraceProjectileWeapon.RayTraceDistance, nonRiderShootableLayers ))
+		if( myRayTraceProjectileWeapon != null && Physics.Raycast(myProjectileWeapon.WeaponTip.position, vectorToTarget, out myBulletRaycastHit ,myRayTraceProjectileWeapon.RayTraceDistance, nonRiderShootableLayers ))
 		{
 			Manager<ImpactEffectsManager>.Instance.CreateImpactEffect(myRayTraceProjectileWeapon.bulletRayTraceSubstanceTag, myBulletRaycastHit.collider.GetComponent<TAGSubstance>(), myBulletRaycastHit.transform, myBulletRaycastHit.point, Quaternion.LookRotation(myBulletRaycastHit.normal));
 		}
@@ -497,7 +497,8 @@ public class AIProjectileWeaponCombatController : AICombatControllerBase
 		// they always connect.
 		Collider collider = (currentActorTarget as Actor).RRRiderAttributes.mainBodyCollider;
 
-		Manager<ImpactEffectsManager>.Instance.CreateImpactEffect( myRayTraceProjectileWeapon.bulletRayTraceSubstanceTag, collider.GetComponent<TAGSubstance>(), collider.transform, collider.transform.position, Quaternion.LookRotation(vectorToTarget.normalized));
+		if( myRayTraceProjectileWeapon != null )
+			Manager<ImpactEffectsManager>.Instance.CreateImpactEffect( myRayTraceProjectileWeapon.bulletRayTraceSubstanceTag, collider.GetComponent<TAGSubstance>(), collider.transform, collider.transform.position, Quaternion.LookRotation(vectorToTarget.normalized));
 		DamageObjectThatProjectileHit( collider );
 	}
 
@@ -507,7 +508,7 @@ public class AIProjectileWeaponCombatController : AICombatControllerBase
 		//Shoot out a raycast to see if we hit anything and what to do about it
 		RaycastHit myBulletRaycastHit;
 
-		if( Physics.Raycast(myProjectileWeapon.WeaponTip.position, vectorToTarget, out myBulletRaycastHit ,myRayTraceProjectileWeapon.RayTraceDistance, nonRiderShootableLayers ))
+		if( myRayTraceProjectileWeapon != null && Physics.Raycast(myProjectileWeapon.WeaponTip.position, vectorToTarget, out myBulletRaycastHit ,myRayTraceProjectileWeapon.RayTraceDistance, nonRiderShootableLayers ))
 		{
 			Manager<ImpactEffectsManager>.Instance.CreateImpactEffect(myRayTraceProjectileWeapon.bulletRayTraceSubstanceTag, myBulletRaycastHit.collider.GetComponent<TAGSubstance>(), myBulletRaycastHit.transform, myBulletRaycastHit.point, Quaternion.LookRotation(myBulletRaycastHit.normal));
 
