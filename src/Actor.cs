@@ -318,7 +318,7 @@ public class Actor : Participant
         // Only AI actors in endless missions follow recentering. The same condition is checked
         // again on deactuation so the handler is removed exactly once.
         if (!IsPlayer && GameMode.Current.CurrentMission is EndlessMission) { Manager<SceneManager>.Instance.roadManager.onRecenterEvent += OnRecenter; }
-        RRBikeAttributes.blobShadow.gameObject.SetActive(true);
+        if (RRBikeAttributes.blobShadow != null) { RRBikeAttributes.blobShadow.gameObject.SetActive(true); }
         return true;
     }
 

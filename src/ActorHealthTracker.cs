@@ -443,7 +443,7 @@ public class ActorHealthTracker : HealthTracker
 				ShutDownDeadActorBehaviors();
 				AssociatedActor.TeardownMultiIndicator();
 			}
-			AssociatedActor.RRBikeAttributes.blobShadow.gameObject.SetActive(false);
+			if (AssociatedActor.RRBikeAttributes.blobShadow != null) { AssociatedActor.RRBikeAttributes.blobShadow.gameObject.SetActive(false); }
 			
 			AssociatedActor.NotifiyParticipantThatHeDied();
 		}
