@@ -91,10 +91,10 @@ public class ActorHealthTracker : HealthTracker
 		}
 		
 		// Current health starts at the scaled maximum. For example, an enemy with 100 max health
-		// on Easy starts at 100 * 1 * 0.7 = 70. The same product is then written back as the new
+		// on Easy starts at 100 * 0.7 = 70. The same product is then written back as the new
 		// maximum, so the clamp in SubtractFromCurrentHealth uses the scaled value.
-		CurrentHealth = AssociatedActor.actorStats.currentMaxHealth * healthboost * difficultyBasedHealthMultiplier;
-		AssociatedActor.actorStats.currentMaxHealth = AssociatedActor.actorStats.currentMaxHealth * healthboost * difficultyBasedHealthMultiplier;
+		CurrentHealth = AssociatedActor.actorStats.currentMaxHealth * difficultyBasedHealthMultiplier;
+		AssociatedActor.actorStats.currentMaxHealth = AssociatedActor.actorStats.currentMaxHealth * difficultyBasedHealthMultiplier;
 
 		if(AssociatedActor.actorStats.hasPowerShield)
 		{
@@ -319,7 +319,7 @@ public class ActorHealthTracker : HealthTracker
 				// tested. A hit on a collider carrying a Helmet never counts as a decapitation.
 				if(actorThatAttackedUs.UnchangingElements.myWeaponSelectScript.useHandsAsWeapon)
 					methodOfDeath = MethodOfActorDeath.KILLED_BY_ACTOR_HEADSLAM;
-				else if(actorThatAttackedUs.IsPlayer && weaponDoingDamage.weaponDamageType == WeaponBase.WeaponDamageType.Sharp && ourColliderThatWasAttacked.GetComponent<Helmet>() == null)
+				else if(actorThatAttackedUs.IsPlayer && weaponDoingDamage != null && weaponDoingDamage.weaponDamageType == WeaponBase.WeaponDamageType.Sharp && ourColliderThatWasAttacked.GetComponent<Helmet>() == null)
 					methodOfDeath = MethodOfActorDeath.KILLED_BY_ACTOR_DECAPITATION;
 				else if((weaponDoingDamage is SwingableMeleeWeapon))
 					methodOfDeath = MethodOfActorDeath.KILLED_BY_ACTOR_MELEE_WEAPON_NO_DECAP;
