@@ -121,8 +121,9 @@ public class BikeScriptAI : MonoBehaviour {
 		}
 		if(forceSumToBeAppliedEachUpdate != Vector3.zero)
 		{
-			ApplyAdditionalVelocityPhysics();
+			associatedBike.BikeRigidbody.AddForce(forceSumToBeAppliedEachUpdate);
 		}
+		ApplyAdditionalVelocityPhysics();
 		if(RRDebug.ShowAIStates)
 		{
 			UpdateBikeAIDebugTextMesh();

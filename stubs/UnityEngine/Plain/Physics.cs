@@ -82,7 +82,7 @@ namespace UnityEngine
 			transform.rotation = rot;
 		}
 
-		public void AddForce(Vector3 force, ForceMode mode)
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			if (isKinematic)
 			{
