@@ -238,8 +238,8 @@ public class CarPartHealthTracker : HealthTracker
         if (currentDamageState == CarPartDamagedState.NO_MESHES_LEFT_TO_DEAL_WITH) return; // We're dead already...why bother?
 
         // hpToSubtract is added, so damage arrives as a negative number. The result is kept
-        // between 0 and initialHP.
-        CurrentHealth = Mathf.Clamp(CurrentHealth + hpToSubtract, 0, initialHP);
+        // between 0 and the larger of initialHP and the current health.
+        CurrentHealth = Mathf.Clamp(CurrentHealth + hpToSubtract, 0, Mathf.Max(initialHP, CurrentHealth));
 
         // When the car asks for it, any hit skips the staged damage and removes the part at once,
         // whatever health it had left.
@@ -459,6 +459,7 @@ damageMeshType == DamageMeshType.RIGIDBODY_DAMAGE_MESH_WITHOUT_HP)
 
         currentDamageState = CarPartDamagedState.UNDAMAGED_MESH_ONCAR;
         CurrentHealth = initialHP;
+        GetComponent<Collider>().enabled = true;
 
         damagedMesh.GetComponent<Renderer>().enabled = false;
         transform.parent.GetComponent<Renderer>().enabled = true;
