@@ -30,6 +30,7 @@ public class CharacterShadowTest_ObveRex : MonoBehaviour
     public Texture falloffTex;
 
     private List<Renderer> mRenderList;
+    private List<Material> mCreatedMaterials = new List<Material>();
     private float mLightNess = 0;
     private RenderTexture mShadowmap;
     public Camera mShadowCamera;
@@ -120,6 +121,7 @@ public class CharacterShadowTest_ObveRex : MonoBehaviour
             if (m_ShadowMaterial == null)
             {
                 m_ShadowMaterial = new Material(shadowMatString);
+                mCreatedMaterials.Add(m_ShadowMaterial);
             }
 
             return m_ShadowMaterial;
@@ -133,6 +135,7 @@ public class CharacterShadowTest_ObveRex : MonoBehaviour
             if (m_ProjectorMaterial == null)
             {
                 m_ProjectorMaterial = new Material(projectorMatString);
+                mCreatedMaterials.Add(m_ProjectorMaterial);
             }
 
             return m_ProjectorMaterial;
@@ -146,6 +149,7 @@ public class CharacterShadowTest_ObveRex : MonoBehaviour
             if (m_ProjectorNoFallOffMaterial == null)
             {
                 m_ProjectorNoFallOffMaterial = new Material(projectorMatNoFallOffString);
+                mCreatedMaterials.Add(m_ProjectorNoFallOffMaterial);
             }
 
             return m_ProjectorNoFallOffMaterial;
@@ -175,6 +179,11 @@ public class CharacterShadowTest_ObveRex : MonoBehaviour
         lightTrans = GameObject.Find("Light(For Shadow Projector)").transform;
 
         enabled = true;
+
+        if (mShadowmap == null && mRenderList != null)
+        {
+            OnEnable_Test();
+        }
     }
 
     void Awake()
@@ -375,9 +384,22 @@ public class CharacterShadowTest_ObveRex : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        OnDisable();
+        for (int i = 0; i < mCreatedMaterials.Count; ++i)
+        {
+            if (mCreatedMaterials[i] != null)
+            {
+                DestroyImmediate(mCreatedMaterials[i]);
+            }
+        }
+        mCreatedMaterials.Clear();
+    }
+
     /// <summary>
-    /// Destroys the projector object and the render texture. Setup only runs from Awake, so
-    /// re-enabling does not rebuild them.
+    /// Destroys the projector object and the render texture. Setup only runs from Awake or
+    /// InitializeDynamicShadow, so re-enabling does not rebuild them.
     /// </summary>
     void OnDisable()
     {
