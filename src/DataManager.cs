@@ -85,9 +85,9 @@ public class DataManager
     //通过ID获取任务数据
     public static MissionData GetMissionDataByMissionID(int ID)
     {
-        // Only a null list triggers LoadData, and LoadData returns at once if initFlag is already
+        // An empty or null list triggers LoadData, and LoadData returns at once if initFlag is already
         // set.
-        if (mMissionDataList == null)
+        if (mMissionDataList == null || mMissionDataList.Count == 0)
             LoadData();
         // ID is a zero-based index into the list. Any ID at or past the count returns null.
         if(ID >= mMissionDataList.Count)
