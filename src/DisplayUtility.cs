@@ -148,6 +148,7 @@ public static class DisplayUtility
 				}
 
 				playerViewports [playerIndex] = displayRect;
+				displayIndex++;
 			}
 		}
 
