@@ -145,7 +145,7 @@ public class GUIInteractable : MonoBehaviour
         {
             this.UpdateInteractiveState();
         }
-        if (this.buttonSprite != null)
+        if (this.buttonSprite != null && this.selectionCollider != null)
         {
             
             this.selectionCollider.center = this.buttonSprite.transform.localPosition;
