@@ -183,9 +183,10 @@ public class GUIQuickRaceListItem : GUIScrollViewItem
             pathBg_Sprite.gameObject.SetActive(false);
             return;
         }
-        // Vector3.Angle gives an unsigned angle from 0 to 180, so a target below this entry gets
-        // the same rotation as one mirrored above it.
-        float angle = Vector3.Angle(Vector3.right, pathTarget.position - transform.position);
+        // Atan2 gives a signed angle from -180 to 180, so a target below this entry rotates the
+        // path downward and one above rotates it upward.
+        Vector3 toTarget = pathTarget.position - transform.position;
+        float angle = Mathf.Atan2(toTarget.y, toTarget.x) * Mathf.Rad2Deg;
         // The world distance is divided by the GUI root scale to get a width in NGUI pixels; for
         // example 0.5 world units at a root scale of 0.0025 gives a width of 200.
         int width = Mathf.RoundToInt(Vector3.Distance(pathTarget.position, transform.position) / Manager<GUIManager>.Instance.transform.lossyScale.x);
