@@ -70,6 +70,7 @@ public class Grenade : MonoBehaviour
     {
         this.startPoint = startPoint;
         this.endPoint = endPoint;
+        currentIndex = 0;
         WeaponThatGrenadeCameFrom = ownWeapon;
         // The fire effect is spawned with its timed destroy and movement switched off. Explode
         // switches them back on at the blast point.
