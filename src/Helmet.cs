@@ -40,10 +40,10 @@ public class Helmet : Armor {
     #region Public Methods
 
     /// <summary>
-    /// Multiplying by 0 means armor HP always starts at 0, whatever the actor's health.
+    /// Armor HP starts at the actor's health scaled by HelmetInitHealthMultiplier.
     /// </summary>
     public void SetInitialHP(float actorInitialHealth) {
-        currentArmorHp = actorInitialHealth * 0;
+        currentArmorHp = actorInitialHealth * HelmetInitHealthMultiplier;
 	}
 	
 	private void ToggleRigidbodyAndCollider(bool rigidbodyToggle){
