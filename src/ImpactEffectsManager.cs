@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class ImpactEffectsManager : Manager<ImpactEffectsManager>
 {
@@ -27,6 +28,8 @@ public class ImpactEffectsManager : Manager<ImpactEffectsManager>
     [Header("Audio")]
     [Tooltip("One of these audio sources will be randomly chosen when we hit a vehicle with another vehicle.")]
     public AudioSource[] vehicleOnVehicleSounds;
+    // Volume each source had before its current scaled playback, until it is restored.
+    Dictionary<AudioSource, float> originalImpactVolumes = new Dictionary<AudioSource, float>();
     
     #region IMPACT SLOW MO
     bool bCurrentlyInImpactSlowMo = false;
@@ -292,7 +295,12 @@ public class ImpactEffectsManager : Manager<ImpactEffectsManager>
 
         if (currAudioSource != null)
         {
-            float originalVolume = currAudioSource.volume;
+            float originalVolume;
+            if (!originalImpactVolumes.TryGetValue(currAudioSource, out originalVolume))
+            {
+                originalVolume = currAudioSource.volume;
+                originalImpactVolumes[currAudioSource] = originalVolume;
+            }
             // For example, original volume 0.8, velocity 25 and max 50 give 0.01 + 0.4 = 0.41.
             currAudioSource.volume = (.01f + ((originalVolume * impactVelocity) / (impactVelocityForMaxVolume)));
             Debug.Log(currAudioSource.volume);
@@ -313,6 +321,7 @@ public class ImpactEffectsManager : Manager<ImpactEffectsManager>
         }
 
         myAudioSource.volume = resetVolume;
+        originalImpactVolumes.Remove(myAudioSource);
         yield break;
     }
 }
