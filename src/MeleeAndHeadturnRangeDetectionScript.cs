@@ -297,7 +297,7 @@ public class MeleeAndHeadturnRangeDetectionScript : MonoBehaviour
 		if (deflectingActor != associatedActor || currentTargetToAttackUnchangingRefs == null || deflectedActor != currentTargetToAttackUnchangingRefs.actor)
 			return;
 
-		StopAllCoroutines();
+		StopCounterAttackCoroutine();
 		Debuger.Log("todo:cancledeflect");
 	}
 
@@ -380,17 +380,17 @@ public class MeleeAndHeadturnRangeDetectionScript : MonoBehaviour
 		{
 			associatedActor.RRAIBikeController.percentChanceToDeflectAttack = associatedActor.actorAISettings.chanceToDeflectAttackPerHitPercent[numberOfTimesAttackedByPlayer];
 		}
-		// From the second hit on, any pending coroutine is replaced by a counter-attack after the
+		// From the second hit on, any pending counter-attack is replaced by a counter-attack after the
 		// difficulty's delay.
 		if (numberOfTimesAttackedByPlayer >= 2)
 		{
 			//we have been attacked on our player hit reactions, but this time we lost control, so we're gonna do a counter attack
-			StopAllCoroutines();
-			StartCoroutine(AttemptCounterAttackPlayerCoroutine(delayBeforeCounterAttack));
+			StopCounterAttackCoroutine();
+			counterAttackCoroutine = StartCoroutine(AttemptCounterAttackPlayerCoroutine(delayBeforeCounterAttack));
 		}
 		else
 		{
-			StopAllCoroutines();
+			StopCounterAttackCoroutine();
 		}
 	}
 	IEnumerator AttemptCounterAttackPlayerCoroutine(float delayBeforeCounterAttack)
@@ -399,6 +399,16 @@ public class MeleeAndHeadturnRangeDetectionScript : MonoBehaviour
 		if (currentMeleeDifficulty != AIBikeController.AIMeleeDifficulty.Easy)
 		{
 			nextAttackShouldBeInstant = true;
+		}
+	}
+
+	private Coroutine counterAttackCoroutine;
+	private void StopCounterAttackCoroutine()
+	{
+		if (counterAttackCoroutine != null)
+		{
+			StopCoroutine(counterAttackCoroutine);
+			counterAttackCoroutine = null;
 		}
 	}
 
