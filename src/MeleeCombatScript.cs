@@ -699,9 +699,16 @@ public class MeleeCombatScript : MonoBehaviour {
 					trailController.enabled = true;
 					trailController.StartDrawingCritAttackTrail();
 				}
-				currentSwingableMeleeWeapon.CritAttackParticleEffect.Play();
-				if(currentSwingableMeleeWeapon.IsTwoHandedWeapon)
-					currentSwingableMeleeWeapon.OtherHandCritAttackParticleEffect.Play();
+				if(currentSwingableMeleeWeapon.CritAttackParticleEffect != null)
+				{
+					currentSwingableMeleeWeapon.CritAttackParticleEffect.Play();
+					if(currentSwingableMeleeWeapon.IsTwoHandedWeapon)
+						currentSwingableMeleeWeapon.OtherHandCritAttackParticleEffect.Play();
+				}
+				else
+				{
+					SGF.Debuger.LogWarning("Missing crit attack particle effect on weapon: " + currentSwingableMeleeWeapon.name);
+				}
 			}
 		}
 		else
