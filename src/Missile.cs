@@ -168,6 +168,7 @@ public class Missile : MonoBehaviour
 
         activateTime = Time.time;
         missileSpeed = initialSpeed;
+        guidedRotation = transform.rotation;
 
         if (target != null)
         { 
@@ -308,6 +309,10 @@ public class Missile : MonoBehaviour
             smokeTrail.Stop();
             smokeTrail.GetComponent<DestroyAfterTime>().enabled = true;
         }
+        isLaunched = false;
+        missileActive = false;
+        motorActive = false;
+        targetTracking = true;
         Manager<RRSpawnPool>.Instance.Despawn(gameObject);
         Explode();
     }
