@@ -843,8 +843,9 @@ public class Overseer : SessionManagerBase<Overseer>
 		TeardownForScene();
 		TeardownForPlaythrough();
 		SwitchFromGameplayModeToGuiMode();
-		// Entries left in the queue by stopped coroutines stay at its head, so this request may
-		// start only once those are removed.
+		// Entries of the stopped coroutines are dropped, so this request starts at once.
+		loadingQueue.Clear();
+		numSceneLoadCoroutines = 0;
 		GoToSceneSync(RRScene.MainMenu);
 	}
 
@@ -1084,6 +1085,7 @@ public class Overseer : SessionManagerBase<Overseer>
 	private IEnumerator TransitionToSceneSyncCoroutine(string sceneName, LoadingScreen.HintType hintType, bool doGameplayInit, Action onSceneLoaded = null)
 	{
 		Debuger.Log("Preparing sync load for scene: " + sceneName);
+		TransitionInfo transition = loadingQueue.Peek();
 		numSceneLoadCoroutines++;
 		float fadeTime = 0.3f;
 		if (hintType != LoadingScreen.HintType.NoLoadingScreen)
@@ -1123,14 +1125,14 @@ public class Overseer : SessionManagerBase<Overseer>
 		yield return null;
 		if (!InitializeForScene())
 		{
-			numSceneLoadCoroutines--;
+			EndFailedTransition(transition);
 			yield break;
 		}
 		Debuger.Log("todo story mission dialogue");
 
 		if (doGameplayInit && !InitializeForGameplay())
 		{
-			numSceneLoadCoroutines--;
+			EndFailedTransition(transition);
 			yield break;
 		}
 		Debuger.Log("todo DestroyedMeshCreator");
@@ -1169,8 +1171,8 @@ public class Overseer : SessionManagerBase<Overseer>
 		numSceneLoadCoroutines--;
 		// Dequeue only after the whole transition, callback included, has finished, so requests
 		// queued meanwhile wait their turn. The early yield breaks above after a failed
-		// InitializeForScene or InitializeForGameplay leave this entry at the head, so later
-		// queued transitions do not start from here.
+		// InitializeForScene or InitializeForGameplay remove this entry through
+		// EndFailedTransition, unless an abort already cleared the queue.
 		loadingQueue.Dequeue();
 		if (loadingQueue.Count >= 1)
 		{
@@ -1181,6 +1183,7 @@ public class Overseer : SessionManagerBase<Overseer>
 	private IEnumerator TransitionToSceneAsyncCoroutine(string sceneName, LoadingScreen.HintType hintType, bool doGameplayInit, Action onSceneLoaded = null)
 	{
 		AsyncOperation asyncOp = null;
+		TransitionInfo transition = loadingQueue.Peek();
 		// For every hint type except MissionStats, the load starts at once. Its activation is held
 		// off (allowSceneActivation = false) until subsystems are torn down below. If the scene is
 		// not in the build, the entry is dropped and the next queued transition starts.
@@ -1242,13 +1245,13 @@ public class Overseer : SessionManagerBase<Overseer>
 		yield return null;
 		if (!InitializeForScene())
 		{
-			numSceneLoadCoroutines--;
+			EndFailedTransition(transition);
 			yield break;
 		}
 		Debug.Log("todo story mission dialogue");
 		if (doGameplayInit && !InitializeForGameplay())
 		{
-			numSceneLoadCoroutines--;
+			EndFailedTransition(transition);
 			yield break;
 		}
 		// WaitForSeconds counts scaled time, so timeScale is set to 1 for the wait and then
@@ -1283,12 +1286,26 @@ public class Overseer : SessionManagerBase<Overseer>
 			onSceneLoaded();
 		}
 		// Same ordering as the sync path: the head entry is removed only once the transition is
-		// complete. The early exits after failed initialization leave it queued.
+		// complete. The early exits after failed initialization remove it through EndFailedTransition.
 		numSceneLoadCoroutines--;
 		loadingQueue.Dequeue();
 		if (loadingQueue.Count >= 1)
 		{
 			LoadNextTransition();
+		}
+	}
+
+	private void EndFailedTransition(TransitionInfo transition)
+	{
+		// After an abort the queue was already cleared and another transition may be running.
+		if (loadingQueue.Count > 0 && loadingQueue.Peek() == transition)
+		{
+			numSceneLoadCoroutines--;
+			loadingQueue.Dequeue();
+			if (loadingQueue.Count >= 1)
+			{
+				LoadNextTransition();
+			}
 		}
 	}
 
