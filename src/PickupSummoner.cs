@@ -15,6 +15,7 @@ public class PickupSummoner : MonoBehaviour
     [SerializeField] int pickupsPoolCount = 4;
     [SerializeField] float secondsBetweenSpawns;
     float timeOfNextDespawn;
+    float nextSpawn;
     RoadData roadData;
     List<WeaponPickup> currentWeaponPickups;
     Transform pickupContainer;
@@ -98,6 +99,19 @@ public class PickupSummoner : MonoBehaviour
             return true;
         }
 
+        for (int i = 0; i < pooledWeaponPickups.Count; i++)
+        {
+            for (int j = 0; j < pooledWeaponPickups[i].Count; j++)
+            {
+                if (pooledWeaponPickups[i][j] != null)
+                {
+                    Destroy(pooledWeaponPickups[i][j].gameObject);
+                }
+            }
+        }
+        pooledWeaponPickups.Clear();
+        currentWeaponPickups = null;
+
         IsInitializeForGameplay = false;
 
         return true;
@@ -159,9 +173,7 @@ public class PickupSummoner : MonoBehaviour
 
     void SpawnPickups()
     {
-        // Local and reset to zero each call, so this time check always passes and only the null
-        // check decides.
-        float nextSpawn = 0f;
+        // Kept between calls, so a new row waits until the delay set at the last spawn has passed.
 
         // At most once every secondsBetweenSpawns, checks whether the player has gone 25 units
         // past the row and removes it if so.
