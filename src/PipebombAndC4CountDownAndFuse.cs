@@ -175,12 +175,15 @@ public class PipebombAndC4CountDownAndFuse : MonoBehaviour
 		}
 		else
 		{
-			closestPlayerHereForFacingCamtoward = GameMode.Current.Player.rrCamera.transform;
+			closestPlayerHereForFacingCamtoward = Camera.main != null ? Camera.main.transform : null;
 		}
 
 		// The text is turned to share the camera's forward direction, so it reads as facing the
 		// screen.
-		countdown3dText.transform.forward = closestPlayerHereForFacingCamtoward.forward;
+		if(closestPlayerHereForFacingCamtoward != null)
+		{
+			countdown3dText.transform.forward = closestPlayerHereForFacingCamtoward.forward;
+		}
 
 
 	}
