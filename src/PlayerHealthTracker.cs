@@ -36,6 +36,7 @@ public class PlayerHealthTracker : ActorHealthTracker {
 	private AudioSource lowHealthAlertAudio;
     private float damageReceivedFromOtherPlayerSinceLastFalloff = 0;
 	private bool currentlyDoingPlayerLowHealthEffects = false;
+    private float? cameraSaturationBeforeLowHealth = null;
     #endregion
 
     #region Helpers
@@ -202,8 +203,10 @@ public class PlayerHealthTracker : ActorHealthTracker {
 		
         if(CurrentHealth > (Player.stats.currentMaxHealth) )
         {
-            // The argument is negative, so this lowers health exactly down to the new max.
-            SubtractFromCurrentHealth(-1 * (CurrentHealth  - Player.stats.currentMaxHealth) );
+            // Health is set directly to the new max, without any damage effects; a low new max
+            // still starts the low-health effects.
+            SetCurrentHealth(Player.stats.currentMaxHealth);
+            CheckForStartPlayerLowHealthEffects();
         }
 	}
 
@@ -382,6 +385,9 @@ public class PlayerHealthTracker : ActorHealthTracker {
             ColorCorrectionCurves colorCorrection = Player.rrCamera.ColorCorrection;
 
             if (colorCorrection != null) {
+                if (!cameraSaturationBeforeLowHealth.HasValue) {
+                    cameraSaturationBeforeLowHealth = colorCorrection.saturation;
+                }
                 while (currentlyDoingPlayerLowHealthEffects && 
                        colorCorrection.saturation > CameraGoalSaturationWhenPlayerIsLowHealth) {
                     colorCorrection.saturation -= CameraChangeSaturationPerSecond * Time.deltaTime;
@@ -397,9 +403,8 @@ public class PlayerHealthTracker : ActorHealthTracker {
     }
 
 	/// <summary>
-	/// Captures the saturation at the moment it is called as the target. Since the loop only runs
-	/// while saturation is below that value, it does not raise saturation above its value when the
-	/// stop begins.
+	/// Raises saturation back toward the value it had before the low-health effects began, or
+	/// leaves it as it is if no such value was recorded.
 	/// </summary>
 	private IEnumerator StopDoingPlayerLowHealthEffects() {
         if (lowHealthAlertAudio != null) {
@@ -411,11 +416,15 @@ public class PlayerHealthTracker : ActorHealthTracker {
             if (colorCorrection != null) {
 
                 Debug.Log("todo color correction may not be correct");
-                float cameraInitSaturation = colorCorrection.saturation;
+                float cameraInitSaturation = cameraSaturationBeforeLowHealth ?? colorCorrection.saturation;
                 while (!currentlyDoingPlayerLowHealthEffects && 
                        colorCorrection.saturation < cameraInitSaturation) {
                     colorCorrection.saturation += CameraChangeSaturationPerSecond * Time.deltaTime;
                     yield return null;
+                }
+                if (!currentlyDoingPlayerLowHealthEffects) {
+                    colorCorrection.saturation = cameraInitSaturation;
+                    cameraSaturationBeforeLowHealth = null;
                 }
             }
         }
