@@ -231,7 +231,7 @@ public class QuickRaceResultsMenu : GUIMenu
 
 			mapButton.gameObject.SetActive(false);
 			menuButtton_Normal.gameObject.SetActive(true);
-			tempButtonTransform = menuButton_Endless.transform;
+			tempButtonTransform = menuButtton_Normal.transform;
 			nextButton.IsInteractive = false;
 			iapStoreButton.IsInteractive = false;
 		}
