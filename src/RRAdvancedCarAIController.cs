@@ -533,10 +533,10 @@ public class RRAdvancedCarAIController : RRCarAIController
 				{
 					numberOfIterations++;
 					targetLaneIndex++;
-					if( targetLaneIndex > max )
+					if( targetLaneIndex >= max )
 					{
-						// Past max, the search wraps to lane 0.
-						targetLaneIndex = 0; //Back to the beginning sealover. :)
+						// Past the last allowed lane, the search wraps to min.
+						targetLaneIndex = min; //Back to the beginning sealover. :)
 					}
 				}
 			}
