@@ -843,9 +843,9 @@ public class RRCar : MonoBehaviour
     else if (!this.motorTorqueTurnedOffOnDeadCar)//if not let's call it once
     {
       this.motorTorqueTurnedOffOnDeadCar = true;
-      for (int j = 0; j < this.frontWheelColliders.Length; ++j)
+      for (int j = 0; j < this.allWheelColliders.Length; ++j)
       {
-        WheelCollider collider = this.frontWheelColliders[j];
+        WheelCollider collider = this.allWheelColliders[j];
         collider.motorTorque = 0f;
       }
     }
