@@ -345,8 +345,11 @@ public class RRGameMode_PerformanceTesting : GameMode
         MonoBehaviourProxy.Instance.StopCoroutine(missionEndFailSafe);
         MonoBehaviourProxy.Instance.StopCoroutine(frameRecordingCoroutine);
 
-        // Average, Min and First throw on an empty list, so at least one sample must have been
-        // taken, which means the mission must run past 5 seconds.
+        // Average, Min and First throw on an empty list, so a mission that ended before any
+        // sample was taken records nothing.
+        if (framerateDataList.Count == 0)
+            return;
+
         float averageFramerate = framerateDataList.Average(d => d.framerate);
         // A drop is a sample more than 10 below the mission average; for example, with an average
         // of 60, a sample of 49 counts and one of 50 does not.
