@@ -461,8 +461,8 @@ public class RRHUD : MonoBehaviour {
 		fadeToBlackOnCrash.enabled = false;
         
         IsHUDRRInitializedForScene = true;
-		// RegisterBtnEvent adds a new EventTrigger component and onClick listeners every time it
-		// runs. The scene flag above keeps that to once per scene initialisation.
+		// RegisterBtnEvent reuses each button's EventTrigger and replaces its onClick listeners,
+		// so running it once per scene initialisation does not stack handlers.
 		RegisterBtnEvent(player.actor.GetComponent<MobileControls>());
         return true;
     }
@@ -494,7 +494,8 @@ public class RRHUD : MonoBehaviour {
 		downAction = mobileCtrl.OnNitroBtnUp;
 		upEntry.callback.AddListener(downAction);
 		
-		EventTrigger trigger = nitro_btn.gameObject.AddComponent<EventTrigger>();
+		EventTrigger trigger = nitro_btn.gameObject.GetComponent<EventTrigger>();
+		if (trigger == null) trigger = nitro_btn.gameObject.AddComponent<EventTrigger>();
 		// Assigning a new list replaces any entries on the new trigger, so each button holds
 		// exactly one down and one up entry.
 		trigger.delegates = new List<EventTrigger.Entry>();
@@ -514,7 +515,8 @@ public class RRHUD : MonoBehaviour {
 		downAction = mobileCtrl.OnRangedAttackBtnUp;
 		rangedUpEntry.callback.AddListener(downAction);
 		
-		EventTrigger rangedTrigger = rangedAttack_btn.gameObject.AddComponent<EventTrigger>();
+		EventTrigger rangedTrigger = rangedAttack_btn.gameObject.GetComponent<EventTrigger>();
+		if (rangedTrigger == null) rangedTrigger = rangedAttack_btn.gameObject.AddComponent<EventTrigger>();
 		rangedTrigger.delegates = new List<EventTrigger.Entry>();
 		rangedTrigger.delegates.Add(rangedDownEntry);
 		rangedTrigger.delegates.Add(rangedUpEntry);
@@ -541,20 +543,24 @@ public class RRHUD : MonoBehaviour {
 		downAction = mobileCtrl.OnMeleeAttackBtnUp;
 		meleeUpEntry.callback.AddListener(downAction);
 		
-		EventTrigger meleeTrigger = meleeAttack_btn.gameObject.AddComponent<EventTrigger>();
+		EventTrigger meleeTrigger = meleeAttack_btn.gameObject.GetComponent<EventTrigger>();
+		if (meleeTrigger == null) meleeTrigger = meleeAttack_btn.gameObject.AddComponent<EventTrigger>();
 		meleeTrigger.delegates = new List<EventTrigger.Entry>();
 		meleeTrigger.delegates.Add(meleeDownEntry);
 		meleeTrigger.delegates.Add(meleeUpEntry);
         
 
         
+        switch_btn.onClick.RemoveAllListeners();
         switch_btn.onClick.AddListener(()=> {mobileCtrl.OnSwitchMeleeWpnBtnClick();});
         // Switch and pause stay hidden until the HUD tutorial has been viewed.
         switch_btn.gameObject.SetActive(SavedDataManager.playerSave.tutorialHUDViewed);
         
+		pause_btn.onClick.RemoveAllListeners();
 		pause_btn.onClick.AddListener(()=>{GUIManager.PlayGUISound(GUIManager.OnClickClip,1,1);OnPauseBtnClick();});
         pause_btn.gameObject.SetActive(SavedDataManager.playerSave.tutorialHUDViewed);
         
+		reposition_btn.onClick.RemoveAllListeners();
 		reposition_btn.onClick.AddListener(()=>{GUIManager.PlayGUISound(GUIManager.OnClickClip,1,1);OnRepositionBtnClick();});
 	}
 	void OnPauseBtnClick()

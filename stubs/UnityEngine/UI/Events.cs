@@ -25,6 +25,11 @@ namespace UnityEngine.Events
 			listeners.Remove(call);
 		}
 
+		public void RemoveAllListeners()
+		{
+			listeners.Clear();
+		}
+
 		/// <summary>Calls every listener in the order they were added.</summary>
 		public void Invoke()
 		{
