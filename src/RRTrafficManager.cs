@@ -179,6 +179,7 @@ public class RRTrafficManager : SceneManagerBase<RRTrafficManager> {
     private bool spawnTraffic;
     private float timeOfNextDespawn;
     private float secondsBetweenSpawns;
+    private float nextSpawnTime;
 
     public LayerMask DamageLayer;
     public LayerMask NoMotionBlurLayer;
@@ -373,7 +374,7 @@ public class RRTrafficManager : SceneManagerBase<RRTrafficManager> {
     {
         RRPlayer playerLocal = GameMode.Current.Player;
 
-        if(furthestPlayer == null) furthestPlayer = playerLocal.actor;
+        if(furthestPlayer == null && playerLocal != null) furthestPlayer = playerLocal.actor;
 
         //set desired nodes around the player
         //splitscreen multiplayer - use traffic nodes around the player farthest along the course
@@ -525,7 +526,7 @@ public class RRTrafficManager : SceneManagerBase<RRTrafficManager> {
             
             // If you aren't splitscreen multiplayer or your bike hasn't moved farther than 350 units since spawning
             // the car can't respawn
-            if (playerLocal != null ||
+            if (playerLocal == null ||
                 Mathf.Abs(car.Transform.position.y - playerLocal.actor.RRBike.bikePosition.y) > 350f) {
                 RemoveVehicleFromTrack(car);
                 return true;
@@ -605,8 +606,7 @@ public class RRTrafficManager : SceneManagerBase<RRTrafficManager> {
     }
 
     void SpawnTrafficCars() {
-        // Local and reset to 0 on every call, so the spawn check below passes on every frame.
-        float nextSpawnTime = 0; 
+        // nextSpawnTime is kept between calls, so spawns follow the interval and slow-player delay.
 
         if (Time.time >= timeOfNextDespawn) {
             // Despawn checks run at most once per spawn interval, after the window has been
@@ -776,7 +776,7 @@ public class RRTrafficManager : SceneManagerBase<RRTrafficManager> {
             if (UnityEngine.Random.value < .25f) {
                 carRigidbody.AddRelativeTorque(UnityEngine.Random.onUnitSphere, ForceMode.VelocityChange);
                 //make the car push forward a little for a fun effect.
-                RoadNode node = roadData.nodes[spawnInFrontNodeIndex - 58];
+                RoadNode node = roadData.nodes[Mathf.Clamp(spawnInFrontNodeIndex - 58, 0, roadData.nodes.Length - 1)];
 
                 Vector3 pushForwardDirection = node.position - checkForFreeSpawnSpot.worldPlacement.position;
 
