@@ -182,6 +182,7 @@ public class RagdollController : MonoBehaviour
         this.animateRagdoll = false;
         IsRRInitialized = false;
         this.boneDictionary = null;
+        initialTransforms.Clear();
         return true;
     }
 
@@ -239,6 +240,10 @@ public class RagdollController : MonoBehaviour
         /// </summary>
         public void Initialize()
         {
+            if (goalTransform == null)
+            {
+                return;
+            }
             goalTransform.parent = null;
             Destroy(goalTransform.gameObject);
             goalTransform = null;
