@@ -767,9 +767,13 @@ public class RiderAnimScript : MonoBehaviour
 
     public void OnAttachStickyStart()
     {
-        // Unlike OnDropBombAnim, the selected weapon is not null-checked here; only the missing C4
-        // component is tolerated.
-        PlayerC4CombatController playerC4bomb = AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected.GetComponent<PlayerC4CombatController>();
+        // As in OnDropBombAnim, a missing selected weapon or missing C4 component is ignored.
+        WeaponBase currentWeapon = AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected;
+        if (currentWeapon == null)
+        {
+            return;
+        }
+        PlayerC4CombatController playerC4bomb = currentWeapon.GetComponent<PlayerC4CombatController>();
         if (playerC4bomb == null)
         {
             return;
@@ -780,7 +784,12 @@ public class RiderAnimScript : MonoBehaviour
 
     public void OnAttachStickyEnd()
     {
-        PlayerC4CombatController playerC4bomb = AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected.GetComponent<PlayerC4CombatController>();
+        WeaponBase currentWeapon = AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected;
+        if (currentWeapon == null)
+        {
+            return;
+        }
+        PlayerC4CombatController playerC4bomb = currentWeapon.GetComponent<PlayerC4CombatController>();
         if (playerC4bomb == null)
         {
             return;
