@@ -429,7 +429,7 @@ public class RoadData
 		}
 
         // If the current followRoad node index is out of range, then reset to either node 0 or last node.
-        int resetNodeIndex = Mathf.Clamp(followRoad.nodeIndex, 0, tempNodes.Count);
+        int resetNodeIndex = Mathf.Clamp(followRoad.nodeIndex, 0, tempNodes.Count - 1);
         if (resetNodeIndex != followRoad.nodeIndex)
         {
             followRoad.nodeIndex = resetNodeIndex;
