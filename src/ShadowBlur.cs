@@ -16,7 +16,11 @@ public class ShadowBlur : MonoBehaviour {
 		get {
 			if (curMaterial == null)
 			{
-				shader = Shader.Find("Hidden/Huse");
+				Shader found = Shader.Find("Hidden/Huse");
+				if (found != null)
+					shader = found;
+				if (shader == null)
+					return null;
 				curMaterial = new Material(shader);
 				curMaterial.shader.hideFlags = HideFlags.HideAndDontSave;
 				curMaterial.hideFlags = HideFlags.HideAndDontSave;
@@ -35,7 +39,7 @@ public class ShadowBlur : MonoBehaviour {
 			return;
 		}
 		
-		if (myMaterial.shader != null)
+		if (myMaterial != null && myMaterial.shader != null)
 		{
 			if (!myMaterial.shader.isSupported)
 				enabled = false;
@@ -44,7 +48,7 @@ public class ShadowBlur : MonoBehaviour {
 	
 	void OnRenderImage(RenderTexture sourceTexture,RenderTexture destTexture)
 	{
-		if(myMaterial.shader!=null)
+		if(myMaterial!=null && myMaterial.shader!=null)
 		{
 			Graphics.Blit(sourceTexture,destTexture,myMaterial);
 		}
