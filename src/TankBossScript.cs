@@ -66,6 +66,7 @@ public class TankBossScript : MonoBehaviour
 	
 	public float minTimeBetweenLaunch = 0.1f;
 	public int missileCount = 4;
+	private int pendingMissileLaunches;
 	
 	public AbilityData[] abilitys;
 	private AbilityData currentAbility;
@@ -118,8 +119,12 @@ public class TankBossScript : MonoBehaviour
 		
 		IsTankBossActuated = false;
 		
-		// This also stops pending missile launches and delay timers.
+		this.enabled = false;
+		
+		// This also stops pending missile launches and delay timers, so their volley is dropped.
 		StopAllCoroutines();
+		pendingMissileLaunches = 0;
+		TeardownTankMissile();
 	}
 #endregion Public
 
@@ -338,6 +343,7 @@ public class TankBossScript : MonoBehaviour
 		
 		// Each volley resets the count to 4 whatever value was set in the inspector.
 		missileCount = 4;
+		pendingMissileLaunches = 0;
 	}
 	
 	private void TeardownTankMissile()
@@ -365,8 +371,8 @@ public class TankBossScript : MonoBehaviour
 			return;
 		}
 		
-		// missileCount only drops when the delayed launch actually happens, 0.6 s after the
-		// indicator appears.
+		// missileCount drops when a launch is scheduled; the missile itself launches 0.6 s after
+		// the indicator appears.
 		if(missileCount > 0 && Time.time > momentOfLastLaunch + minTimeBetweenLaunch)
 		{
 			momentOfLastLaunch = Time.time;
@@ -379,6 +385,8 @@ public class TankBossScript : MonoBehaviour
 				// The indicator is kept alive because it is the transform the missile homes on.
 				missileIndicator.GetComponent<DestroyAfterTime>().enabled = false;
 				
+				missileCount--;
+				pendingMissileLaunches++;
 				StartCoroutine(LaunchMissileDelay(0.6f, missileIndicator.transform));
 			}
 		}	
@@ -392,10 +400,10 @@ public class TankBossScript : MonoBehaviour
 																	Quaternion.LookRotation(missileWeaponTip_01.transform.forward), true) as TankBossMissile;
 		currMissile.LaunchTankMissile(missileWeaponTip_01, target, this, associatedAdvancdCar.thisCar.CarRigidbody);
 		
-		// Reaching exactly zero ends the volley and picks the next attack.
-		missileCount--;
+		// Once every scheduled missile has launched, the volley ends and the next attack is picked.
+		pendingMissileLaunches--;
 		
-		if(missileCount == 0)
+		if(missileCount == 0 && pendingMissileLaunches == 0)
 		{
 			TeardownTankMissile();
 			RandomChangeCurrentState();
