@@ -198,6 +198,7 @@ public abstract class WeaponBase : MonoBehaviour
             Debuger.Log("todo");
         }
 
+        enabled = true;
         IsWeaponActuated = true;
     }
 
