@@ -338,6 +338,7 @@ public class FileHandlerAndroid : FileHandler
 
 			if (exceptionType == typeof(ArgumentException) || exceptionType == typeof(NotSupportedException) || exceptionType == typeof(ArgumentNullException) ||
 				exceptionType == typeof(SecurityException) || exceptionType == typeof(FileNotFoundException) || exceptionType == typeof(IOException) ||
+				exceptionType == typeof(UnauthorizedAccessException) ||
 				exceptionType == typeof(DirectoryNotFoundException) || exceptionType == typeof(PathTooLongException) || exceptionType == typeof(ArgumentOutOfRangeException))
 			{
 				Debuger.LogError("Failed to create FileStream at path: " + path + "\n\n" + exception);
