@@ -395,24 +395,41 @@ public class CombatTests : IDisposable
 		Assert.True(mission.IsMissionWin);
 	}
 
-	[Fact]
-	public void TheTankBossGunSweepsAcrossTheRoadAndItsShotsHurtThePlayer()
+	/// <summary>Into the boss mission with the tank turned to the one attack, held ahead of the player as its driver would hold it.</summary>
+	private TankBossScript TankWith(TankBossScript.TankBossState state, out Action heldAhead)
 	{
 		Race(6);
 		RRAdvancedCar tank = Assert.Single(RRAdvancedCar.AllActive);
 		TankBossScript boss = tank.myTankBossScript;
-		// Its gun alone: no missile goes off near the player.
 		foreach (TankBossScript.AbilityData ability in boss.abilitys)
 		{
-			ability.chanceToPerform = ability.state == TankBossScript.TankBossState.Gun ? 100f : 0f;
+			ability.chanceToPerform = ability.state == state ? 100f : 0f;
 		}
 		boss.DeactuateTankBoss();
 		boss.ActuateTankBoss(tank);
+		heldAhead = () => tank.transform.position = player.actor.VehicleTransform.position + new Vector3(-3f, -0.5f, 15f);
+		return boss;
+	}
+
+	[Fact]
+	public void TheTankBossGunSweepsAcrossTheRoadAndItsShotsHurtThePlayer()
+	{
+		// Its gun alone: no missile goes off near the player.
+		TankBossScript boss = TankWith(TankBossScript.TankBossState.Gun, out Action heldAhead);
 		float health = player.health.CurrentHealth;
-		// The tank held ahead of the player, as its driver would hold it, while its gun turns and sweeps across him.
-		Vector3 ahead = new Vector3(-3f, -0.5f, 15f);
-		Assert.True(Boot.Run(12f, () => player.health.CurrentHealth < health, () => tank.transform.position = player.actor.VehicleTransform.position + ahead));
+		// Its gun turns and sweeps across him.
+		Assert.True(Boot.Run(12f, () => player.health.CurrentHealth < health, heldAhead));
 		Assert.Equal(TankBossScript.TankBossState.Gun, boss.currentTankBossState);
+	}
+
+	[Fact]
+	public void TheTankBossLaunchesAVolleyOfFourMissilesAtMarkersAroundThePlayer()
+	{
+		TankWith(TankBossScript.TankBossState.Missile, out Action heldAhead);
+		// After 2 s, a marker every tenth of a second; each missile goes 0.6 s after its marker, the fourth ending the volley.
+		Assert.True(Boot.Run(3f, () => UnityEngine.Object.FindObjectsOfType<MissileiIndicatorController>().Length > 0, heldAhead));
+		Boot.Run(2f, null, heldAhead);
+		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<MissileiIndicatorController>().Length);
 	}
 
 	[Fact]
@@ -521,6 +538,9 @@ public class CombatTests : IDisposable
 		Wreck(car);
 		AdvancedCarHealthTracker.AdvancedCarDied_Event -= onDied;
 		Assert.Same(car, died);
+		// The wreck drives no wheel any more, the rear ones included.
+		Boot.Run(0.1f);
+		Assert.All(car.thisCar.allWheelColliders, wheel => Assert.Equal(0f, wheel.motorTorque));
 	}
 
 	[Fact]

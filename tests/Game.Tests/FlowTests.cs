@@ -104,10 +104,10 @@ public class FlowTests : IDisposable
 		Assert.NotEmpty(traffic.pooledCars);
 		Assert.DoesNotContain(traffic.pooledCars, car => car.IsCarRRActuated);
 
-		// The mission holds the traffic back for its first 3 s.
+		// The mission holds the traffic back for its first 3 s; then a car comes at most every 2 s.
 		Boot.Run(4f);
 		List<RRCar> onRoad = traffic.pooledCars.FindAll(car => car.IsCarRRActuated);
-		Assert.NotEmpty(onRoad);
+		Assert.Single(onRoad);
 		// Within the window the manager keeps around the player: up to 105 road nodes ahead, and
 		// behind it, spawned 60 nodes back and taken off 50 back at each pass (every 2 s).
 		int playerNode = GameMode.Current.Player.actor.RRRoadPosition.NextNodeIndex;
