@@ -60,9 +60,8 @@ public class BikeScriptAI : MonoBehaviour {
 	{
 		for(int i = 0 ; i < associatedBike.bikeTransformsWeAreCurrentlyCollidingWith.Count ; i++)
 		{
-			// The list holds untyped entries, so each one is cast to Transform. Every collided
-			// transform is expected to carry a Bike.
-			Bike otherBike = ((Transform)(associatedBike.bikeTransformsWeAreCurrentlyCollidingWith[i])).GetComponent< Bike >();
+			// Every collided transform is expected to carry a Bike.
+			Bike otherBike = associatedBike.bikeTransformsWeAreCurrentlyCollidingWith[i].GetComponent< Bike >();
 			if( otherBike.AssociatedActor.IsPlayer )
 			{
 				// The signed yaw between the two headings is measured on the XZ plane, so pitch

@@ -112,7 +112,7 @@ public class CarHealthTracker : HealthTracker
 
 		if (creditedPlayer != null && AssociatedParticipant != null && AssociatedParticipant.ItemDropPrefab != null)
 		{
-			ItemDropScript itemDrop = Instantiate(AssociatedParticipant.ItemDropPrefab) as ItemDropScript;
+			ItemDropScript itemDrop = Instantiate(AssociatedParticipant.ItemDropPrefab);
 			StartCoroutine(itemDrop.TransferDropsToRecipient(creditedPlayer.actor.gameObject, ActorHealthTracker.MethodOfActorDeath.KILLED_BY_EXPLOSION));
 		}
 

@@ -70,29 +70,29 @@ public static class DOTweenExtension
         // The origin is read before SetPos, so calling this again on a running loop re-centres it
         // on the shifted position.
         Vector3 origin = trans.position;
-        return trans.SetPos(origin + offset).DOMove(origin - offset, (float)duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
+        return trans.SetPos(origin + offset).DOMove(origin - offset, duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
     }
     public static Tweener DOOffsetXLoop(this Transform trans, float offset, float duration, bool isLinear = false)
     {
         float origin = trans.position.x;
-        return trans.SetPosX(origin + offset).DOMoveX(origin - offset, (float)duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
+        return trans.SetPosX(origin + offset).DOMoveX(origin - offset, duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
     }
     public static Tweener DOOffsetYLoop(this Transform trans, float offset, float duration, bool isLinear = false)
     {
         float origin = trans.position.y;
-        return trans.SetPosY(origin + offset).DOMoveY(origin - offset, (float)duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
+        return trans.SetPosY(origin + offset).DOMoveY(origin - offset, duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
     }
     public static Tweener DOOffsetZLoop(this Transform trans, float offset, float duration, bool isLinear = false)
     {
         float origin = trans.position.z;
-        return trans.SetPosZ(origin + offset).DOMoveZ(origin - offset, (float)duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
+        return trans.SetPosZ(origin + offset).DOMoveZ(origin - offset, duration).SetLoops(-1, LoopType.Yoyo).SetEase(isLinear ? Ease.Linear : Ease.InOutQuad);
     }
 
     public static Tweener DOScaleOpen(this Transform trans, float duration, float delay = 0, Ease ease = Ease.OutBack)
     {
         // Forces scale to 0 first, so the element pops from nothing to unit scale whatever its
         // prior size.
-        Tweener t = trans.DOScaleNew(0, 1, (float)duration).SetEase(ease);
+        Tweener t = trans.DOScaleNew(0, 1, duration).SetEase(ease);
         // Delay is only applied when positive. Zero or negative leaves the tween's default delay.
         if (delay > 0)
         {
@@ -103,7 +103,7 @@ public static class DOTweenExtension
     public static Tweener DOScaleClose(this Transform trans, float duration, float delay = 0, Ease ease = Ease.InBack)
     {
         // Unlike DOScaleOpen, this tweens from the current scale with no snap.
-        Tweener t = trans.DOScale(0, (float)duration).SetEase(ease);
+        Tweener t = trans.DOScale(0, duration).SetEase(ease);
         if (delay > 0)
         {
             t.SetDelay(delay);
@@ -114,22 +114,22 @@ public static class DOTweenExtension
 
     public static Tweener DOColor(this UIWidget widget, Color color, float duration)
     {
-        return DOTween.To(() => widget.color, x => widget.color = x, color, (float)duration);
+        return DOTween.To(() => widget.color, x => widget.color = x, color, duration);
     }
     public static Tweener DOColor(this UIWidget widget, Color start, Color end, float duration)
     {
         widget.SetColor(start);
-        return DOTween.To(() => widget.color, x => widget.color = x, end, (float)duration);
+        return DOTween.To(() => widget.color, x => widget.color = x, end, duration);
     }
 
     public static Tweener DOAlpha(this UIWidget widget, float alpha, float duration)
     {
-        return DOTween.To(() => widget.alpha, x => widget.alpha = x, alpha, (float)duration);
+        return DOTween.To(() => widget.alpha, x => widget.alpha = x, alpha, duration);
     }
     public static Tweener DOAlpha(this UIWidget widget, float start, float end, float duration)
     {
         widget.SetAlpha(start);
-        return DOTween.To(() => widget.alpha, x => widget.alpha = x, end, (float)duration);
+        return DOTween.To(() => widget.alpha, x => widget.alpha = x, end, duration);
     }
     /// <summary>
     /// Fades from fully transparent to 0.7 by default, not to 1.
@@ -137,12 +137,12 @@ public static class DOTweenExtension
     public static Tweener DOAlphaOpen(this UIWidget widget, float duration, float end = 0.7f)
     {
         widget.SetAlpha(0);
-        return DOTween.To(() => widget.alpha, x => widget.alpha = x, end, (float)duration);
+        return DOTween.To(() => widget.alpha, x => widget.alpha = x, end, duration);
     }
 
     public static Tweener DOAlphaClose(this UIWidget widget, float duration)
     {
-        return DOTween.To(() => widget.alpha, x => widget.alpha = x, 0, (float)duration).SetEase(Ease.InQuad);
+        return DOTween.To(() => widget.alpha, x => widget.alpha = x, 0, duration).SetEase(Ease.InQuad);
     }
     public static Tweener DONumber(this UILabel label, int end, float duration)
     {
@@ -151,13 +151,13 @@ public static class DOTweenExtension
         int current = int.Parse(label.text);
         // The count runs on a captured local, and the label is rewritten every update. Nothing
         // reads the text back during the tween.
-        return DOTween.To(() => current, x => current = x, end, (float)duration).SetEase(Ease.Linear).OnUpdate(() => { label.SetText(current); });
+        return DOTween.To(() => current, x => current = x, end, duration).SetEase(Ease.Linear).OnUpdate(() => { label.SetText(current); });
     }
     public static Tweener DONumber(this UILabel label, int end, float duration, string prefix, int start = 0)
     {
         // Starts from the given start value, not the label's text. SetUpdate(true) makes it run on
         // unscaled time, so it keeps counting while timeScale is 0.
-        return DOTween.To(() => start, x => start = x, end, (float)duration).SetEase(Ease.Linear).OnUpdate(() => { label.SetText(prefix + start); }).SetUpdate( true );
+        return DOTween.To(() => start, x => start = x, end, duration).SetEase(Ease.Linear).OnUpdate(() => { label.SetText(prefix + start); }).SetUpdate( true );
     }
     #endregion
     #region Multi

@@ -207,7 +207,7 @@ public static class DisplayUtility
 		// For an even number of horizontal displays, again we need to shift the viewports by half of what the viewport _would_ be to snap it to the middle of the screen
 		if (DisplayCountHorizontal % 2 == 0) {
 			// Example: aspect 1.7778 gives -0.5 × 1280 × 1.7778 = -1137.8, rounded to -1138.
-			guiOffset.x = Mathf.Round (-0.5f * TARGET_RESOLUTION * (float)viewportAspectRatio);
+			guiOffset.x = Mathf.Round (-0.5f * TARGET_RESOLUTION * viewportAspectRatio);
 		}
 
 		// For an even number of vertical displays, again we need to shift the viewports by half of what the viewport _would_ be to snap it to the middle of the screen

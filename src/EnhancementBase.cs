@@ -19,7 +19,7 @@ public class EnhancementBase : StoreItemBase
         }
 
         // The clone is kept in the player's enhancement list and applies its effect once.
-        EnhancementBase instance = Instantiate(this) as EnhancementBase;
+        EnhancementBase instance = Instantiate(this);
         instance.transform.parent = player.actor.transform;
         player.actor.currentPlayerEnhancementList.Add(instance);
         instance.ApplyEnhancementToPlayer(player);

@@ -30,7 +30,7 @@ public class PlayerExpendablesCombatController : PlayerCombatController
 		// already spent. Unlike the refill, this rounds up: 5 times 1.5 gives 8.
 		if (!IsWeaponStartedUp)
 		{
-			RemainingRounds = Mathf.CeilToInt(StartingRounds * (float)associatedPlayer.stats.AmmoMultiplier);
+			RemainingRounds = Mathf.CeilToInt(StartingRounds * associatedPlayer.stats.AmmoMultiplier);
 		}
 
 		base.StartupWeapon();

@@ -66,7 +66,7 @@ public class QuickRaceResultsMenu : GUIMenu
 		{
 			endlessMode.SetActive(false);
 			normalMode.SetActive(true);
-			currentMissionDifficulty = (GameMode.Current.CurrentMission as Mission).missionDifficulty;
+			currentMissionDifficulty = GameMode.Current.CurrentMission.missionDifficulty;
 			RefreshMissionResult_NormalMode(GameMode.Current.CurrentMission);
 		}
 

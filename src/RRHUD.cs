@@ -1230,7 +1230,7 @@ public class RRHUD : MonoBehaviour {
 	/// Index in weapon list.
 	/// </param>
 	private Image InstantiateNewWeaponSlotImage(int indexInWeaponList){
-		Image newWeaponSlotImage = (Instantiate(UI_weaponSlotToCopy) as Image);
+		Image newWeaponSlotImage = Instantiate(UI_weaponSlotToCopy);
 		newWeaponSlotImage.gameObject.SetActive(true);
 		newWeaponSlotImage.enabled = true;
 		newWeaponSlotImage.rectTransform.SetParent(HudCanvas.transform);
@@ -1837,7 +1837,7 @@ public class RRHUD : MonoBehaviour {
 	/// The new participant reference.
 	/// </param>
 	public void CreateNewEnemyIconForProgressBar( Participant participantToAdd){
-		Image newEnemyIconForProgressBar = (Instantiate(UI_EnemyIconOnMissionProgressBarPrefab) as Image);
+		Image newEnemyIconForProgressBar = Instantiate(UI_EnemyIconOnMissionProgressBarPrefab);
 		newEnemyIconForProgressBar.gameObject.SetActive(true);
 		newEnemyIconForProgressBar.enabled = true;
 		Transform copyTransform = newEnemyIconForProgressBar.transform;

@@ -72,7 +72,7 @@ public class RRPlayer
 			return false;
 		}
 
-		actor = Object.Instantiate(actorPrefab) as Actor;
+		actor = Object.Instantiate(actorPrefab);
 		actor.name = actorPrefab.name;
 		Object.DontDestroyOnLoad(actor.gameObject);
 		if (bikePrefab != null) { actor.motorcycleVariantsPrefabs = new BikeAttributes[] { bikePrefab }; }
@@ -266,7 +266,7 @@ public class RRPlayer
 			return false;
 		}
 
-		rrHUD = Object.Instantiate(hudPrefab) as RRHUD;
+		rrHUD = Object.Instantiate(hudPrefab);
 		rrHUD.name = hudPrefab.name;
 		Object.DontDestroyOnLoad(rrHUD.gameObject);
 		return rrHUD.RRInitializeHUD(this);

@@ -96,7 +96,7 @@ public class RRSpawnPool : PlaythroughManagerBase<RRSpawnPool>
             for (int j = 0; j < spawnPoolElement.amountToSpawn; j++)
             {
                 //Instantiate the object
-                GameObject spawnable = Instantiate(spawnPoolElement.prefabToSpawn) as GameObject;
+                GameObject spawnable = Instantiate(spawnPoolElement.prefabToSpawn);
                 // Dropping the "(Clone)" suffix is what lets Despawn find this object's pool by
                 // name.
                 spawnable.name = spawnPoolElement.prefabToSpawn.name;

@@ -257,7 +257,7 @@ public class RRTrafficManager : SceneManagerBase<RRTrafficManager> {
                 // roll of 300 gives (600, -8000, ...), so pooled cars never show or overlap each
                 // other.
                 Vector3 pos = new Vector3(((vehiclesPoolCountIndex + 2) * UnityEngine.Random.Range(100, 600)), -8000, ((vehiclesPoolCountIndex + 2)*UnityEngine.Random.Range(100,600)));
-                GameObject instantiatedCar = (GameObject)Instantiate(go, pos, transform.rotation);
+                GameObject instantiatedCar = Instantiate(go, pos, transform.rotation);
                 instantiatedCar.transform.SetParent(VehicleContainer);
                 var car = instantiatedCar.GetComponent<RRCar>();
                 car.RRInitializeCar(null);

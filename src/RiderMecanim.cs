@@ -370,7 +370,7 @@ public class RiderMecanim : MonoBehaviour
 			// Hidden only after all local rotations are read, since they are needed for the copy.
 			Transform hips2Destroy = transform.Find("root/Hips");
 			hips2Destroy.gameObject.SetActive(false);
-			GameObject ragdoll = (GameObject)Instantiate(ragDoll, transform.position, transform.rotation);
+			GameObject ragdoll = Instantiate(ragDoll, transform.position, transform.rotation);
 			Transform hips2 = ragdoll.transform.Find("root/Hips");
 			Transform chest2 = ragdoll.transform.Find("root/Hips/Spine/Chest");
 			Transform head2 = ragdoll.transform.Find("root/Hips/Spine/Chest/Neck/Head");

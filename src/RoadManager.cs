@@ -284,7 +284,7 @@ public class RoadManager : MonoBehaviour
 			return false;
 		}
 
-		GameObject segmentObject = (GameObject)Instantiate(segmentPrefabs[entry], nextSegmentPosition, nextSegmentRotation);
+		GameObject segmentObject = Instantiate(segmentPrefabs[entry], nextSegmentPosition, nextSegmentRotation);
 		segmentObject.transform.SetParent(transform, true);
 		RoadSegement segment = segmentObject.GetComponent<RoadSegement>();
 		if (segment == null || segment.startLocation == null || segment.endLocation == null)

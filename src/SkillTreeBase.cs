@@ -71,7 +71,7 @@ public class SkillTreeBase : MonoBehaviour
     public virtual void AddSkillToPlayer(RRPlayer player)
     {
         this.player = player;
-        GameObject SkillInstance = Instantiate(gameObject) as GameObject;
+        GameObject SkillInstance = Instantiate(gameObject);
         SkillInstance.transform.parent = player.actor.transform;
     }
 

@@ -68,7 +68,7 @@ public class SwingableMeleeWeapon : MeleeWeaponBase
             {
                 if (critAttackPartEffectPrefab != null)
                 {
-                    critAttackParticleEffect = Instantiate(critAttackPartEffectPrefab) as ParticleSystem;
+                    critAttackParticleEffect = Instantiate(critAttackPartEffectPrefab);
                     Transform critAttackParticleEffectTfrm = critAttackParticleEffect.transform;
                     critAttackParticleEffectTfrm.position = critAttackEffectPlacement.position;
                     critAttackParticleEffectTfrm.rotation = critAttackEffectPlacement.rotation;
@@ -101,7 +101,7 @@ public class SwingableMeleeWeapon : MeleeWeaponBase
             {
                 if (critAttackPartEffectPrefab != null)
                 {
-                    otherHandCritAttackParticleEffect = Instantiate(critAttackPartEffectPrefab) as ParticleSystem;
+                    otherHandCritAttackParticleEffect = Instantiate(critAttackPartEffectPrefab);
                     Transform critAttackParticleEffectTfrm = otherHandCritAttackParticleEffect.transform;
                     critAttackParticleEffectTfrm.position = otherHandCritAttackEffectPlacement.position;
                     critAttackParticleEffectTfrm.rotation = otherHandCritAttackEffectPlacement.rotation;
