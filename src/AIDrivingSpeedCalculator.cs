@@ -426,8 +426,7 @@ public class AIDrivingSpeedCalculator {
 
         Transform playerVehicle = GameMode.Current.Player.actor.VehicleTransform;
 
-        float currentDistanceToPlayer = (playerVehicle.position - transform.position).sqrMagnitude;
-        sqrDistance = currentDistanceToPlayer;
+        sqrDistance = (playerVehicle.position - transform.position).sqrMagnitude;
     }
 
     /// <summary>
@@ -462,8 +461,7 @@ public class AIDrivingSpeedCalculator {
 
                 distanceFromDesiredSpeed = aiDataContainer.BaseGasPedal + baseGasPedalModifier - distanceFromDesiredSpeed;
 
-                float gasPedalAmount = distanceFromDesiredSpeed * (aiDataContainer.BaseGasPedal + baseGasPedalModifier - aiDataContainer.MinimumGasPedalForMaintainingSpeed) + aiDataContainer.MinimumGasPedalForMaintainingSpeed;
-                gasPedal = gasPedalAmount;
+                gasPedal = distanceFromDesiredSpeed * (aiDataContainer.BaseGasPedal + baseGasPedalModifier - aiDataContainer.MinimumGasPedalForMaintainingSpeed) + aiDataContainer.MinimumGasPedalForMaintainingSpeed;
             }
         }
     }

@@ -492,10 +492,9 @@ public class AIProjectileWeaponCombatController : AICombatControllerBase
 
 	void ActuallyHitRRActorTarget( Vector3 vectorToTarget )
 	{
-		Participant currentActorTarget = currentTarget;
 		// Player and Actor hits skip the raycast and strike the main body collider directly, so
 		// they always connect.
-		Collider collider = (currentActorTarget as Actor).RRRiderAttributes.mainBodyCollider;
+		Collider collider = (currentTarget as Actor).RRRiderAttributes.mainBodyCollider;
 
 		if( myRayTraceProjectileWeapon != null )
 			Manager<ImpactEffectsManager>.Instance.CreateImpactEffect( myRayTraceProjectileWeapon.bulletRayTraceSubstanceTag, collider.GetComponent<TAGSubstance>(), collider.transform, collider.transform.position, Quaternion.LookRotation(vectorToTarget.normalized));

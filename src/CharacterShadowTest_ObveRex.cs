@@ -281,8 +281,7 @@ public class CharacterShadowTest_ObveRex : MonoBehaviour
     {
         mRenderList.Clear();
 
-        Transform t = parentTransform;
-        var arr = t.GetComponentsInChildren<Renderer>();
+        var arr = parentTransform.GetComponentsInChildren<Renderer>();
         for (int i = 0; i < arr.Length; ++i)
         {
             if (arr[i] != null)

@@ -242,13 +242,11 @@ public abstract class GameMode : PlaythroughInitializeBase {
 		}
 		else {
 			if (!SceneExtensions.IsCurrent(RRScene.MainMenu)) {
-				Overseer obj = Manager<Overseer>.Instance;
-				System.Action action = delegate {
+				Manager<Overseer>.Instance.GoToSceneSync (RRScene.MainMenu,LoadingScreen.HintType.Random,false,delegate {
 
 					Manager<Overseer>.Instance.SetPauseState(false,null,0.25f);
 
-				};
-				obj.GoToSceneSync (RRScene.MainMenu,LoadingScreen.HintType.Random,false,action);
+				});
 			}
 		}
 	}

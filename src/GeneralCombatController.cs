@@ -212,8 +212,7 @@ public class GeneralCombatController : MonoBehaviour
 			}
 			else
 			{
-				float returnVal = currentWeapon.GetComponent<SwingableMeleeWeapon>().WeaponBaseAttackDamagePtsForAI * damageMutliplier * critMultFactor * genCombatDmgResistanceFactor * specificWeaponDmgResistanceFactor;
-				return returnVal;
+				return currentWeapon.GetComponent<SwingableMeleeWeapon>().WeaponBaseAttackDamagePtsForAI * damageMutliplier * critMultFactor * genCombatDmgResistanceFactor * specificWeaponDmgResistanceFactor;
 			}
         }
 
@@ -248,8 +247,7 @@ public class GeneralCombatController : MonoBehaviour
             }
             else
             {
-				float returnVal = (currentWeapon.GetComponent<RayTraceProjectileWeapon>().RayTraceBulletDamageForAI * damageMutliplier * genCombatDmgResistanceFactor * specificWeaponDmgResistanceFactor);
-                return returnVal;
+				return (currentWeapon.GetComponent<RayTraceProjectileWeapon>().RayTraceBulletDamageForAI * damageMutliplier * genCombatDmgResistanceFactor * specificWeaponDmgResistanceFactor);
             }
         }
 
@@ -270,8 +268,7 @@ public class GeneralCombatController : MonoBehaviour
             float specificDamageResistanceFactor = (actor != null && currentWeapon.weaponDamageType == WeaponBase.WeaponDamageType.Explosive) ?
                 (1.0f - actor.actorStats.explosiveDmgResistance) : 1.0f;
 
-            float returnVal = currentWeapon.GetComponent<DroppableExplosiveWeapon>().MaxExplosionBaseDamagePts * damageMutliplier * specificDamageResistanceFactor;
-            return returnVal;
+            return currentWeapon.GetComponent<DroppableExplosiveWeapon>().MaxExplosionBaseDamagePts * damageMutliplier * specificDamageResistanceFactor;
         }
 
         #endregion
@@ -288,8 +285,7 @@ public class GeneralCombatController : MonoBehaviour
             float specificDamageResistanceFactor = (actor != null && currentWeapon.weaponDamageType == WeaponBase.WeaponDamageType.Explosive) ? 
                 (1.0f - actor.actorStats.explosiveDmgResistance) : 1.0f;
             
-            float returnVal = currentWeapon.GetComponent<PhysicalProjectileWeapon>().MaxExplosionBaseDamagePts * damageMutliplier * specificDamageResistanceFactor;
-            return returnVal;
+            return currentWeapon.GetComponent<PhysicalProjectileWeapon>().MaxExplosionBaseDamagePts * damageMutliplier * specificDamageResistanceFactor;
         }
 
         #endregion
@@ -306,8 +302,7 @@ public class GeneralCombatController : MonoBehaviour
             float specificDamageResistanceFactor = (actor != null && currentWeapon.weaponDamageType == WeaponBase.WeaponDamageType.Explosive) ? 
                 (1.0f - actor.actorStats.explosiveDmgResistance) : 1.0f;
             
-            float returnVal = (currentWeapon as ThrowableExplosiveWeapon).MaxExplosionBaseDamagePts * damageMutliplier * specificDamageResistanceFactor;
-			return returnVal;
+            return (currentWeapon as ThrowableExplosiveWeapon).MaxExplosionBaseDamagePts * damageMutliplier * specificDamageResistanceFactor;
         }
 
         #endregion

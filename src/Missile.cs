@@ -142,15 +142,11 @@ public class Missile : MonoBehaviour
         {
             if (dropDelay > 0f)
             {
-                float localSpeedZ = transform.InverseTransformDirection(rigidbody.velocity).z;
-               
-                initialSpeed = localSpeedZ;
+                initialSpeed = transform.InverseTransformDirection(rigidbody.velocity).z;
             }
             else
             {
-                float localSpeedZ = transform.InverseTransformDirection(launchVelocity).z;
-                
-                initialSpeed = localSpeedZ;
+                initialSpeed = transform.InverseTransformDirection(launchVelocity).z;
             }
         }
 

@@ -59,8 +59,7 @@ public class MobileControls : MonoBehaviour
 
         // The integer division truncates, so the average moves in 1/64 steps. For example, four
         // samples of 0.5 give 32 each, a sum of 128, 128/4 = 32, and 32/64 = 0.5.
-        float x = allOfGravities / 4 / 64.0f;
-        accelerationTest = x;
+        accelerationTest = allOfGravities / 4 / 64.0f;
     }
 
     void TiltInput()
@@ -75,8 +74,7 @@ public class MobileControls : MonoBehaviour
 
         // Now normalize value from 0 to 1.
         float normalizedTilt = Mathf.InverseLerp(-25.0f, 25.0f, _rollAngle);
-        float mappedTilt = (normalizedTilt * 2f) - 1f;   // Map from -1 to 1.
-        sideTilt = mappedTilt;
+        sideTilt = (normalizedTilt * 2f) - 1f;   // Map from -1 to 1.
     }
 
     // Update is called once per frame

@@ -197,10 +197,10 @@ public class Overseer : SessionManagerBase<Overseer>
 		if (Manager<Overseer>.Instance != null)
 		{
 			Debuger.Log("FINDING REDUNDANT GUI OBJECT IN SCENE WITH SLOW ASS FUNCTION.");
-			GameObject gameObject = GameObject.FindGameObjectWithTag("GUI");
-			if (gameObject != null)
+			GameObject existingGuiObject = GameObject.FindGameObjectWithTag("GUI");
+			if (existingGuiObject != null)
 			{
-				UnityEngine.Object.DestroyImmediate(gameObject);
+				UnityEngine.Object.DestroyImmediate(existingGuiObject);
 			}
 			if (Manager<Overseer>.Instance != this)
 			{
@@ -405,13 +405,13 @@ public class Overseer : SessionManagerBase<Overseer>
 				guiRoot.tag = "Untagged";
 			}
 			Debug.Log("FINDING REDUNDANT GUI OBJECT IN SCENE WITH SLOW ASS FUNCTION.");
-			GameObject gameObject = GameObject.FindGameObjectWithTag("GUI");
-			if (gameObject != null)
+			GameObject existingGuiObject = GameObject.FindGameObjectWithTag("GUI");
+			if (existingGuiObject != null)
 			{
-				Debug.Log("Found an existing GUI object. This will be used instead of the one prefabbed under the RROverseer", gameObject);
-				gameObject.transform.parent = guiRoot.transform.parent;
+				Debug.Log("Found an existing GUI object. This will be used instead of the one prefabbed under the RROverseer", existingGuiObject);
+				existingGuiObject.transform.parent = guiRoot.transform.parent;
 				UnityEngine.Object.Destroy(guiRoot);
-				guiRoot = gameObject;
+				guiRoot = existingGuiObject;
 				guiRoot.tag = "Untagged";
 			}
 		}
@@ -1041,8 +1041,7 @@ public class Overseer : SessionManagerBase<Overseer>
 
 	public void GoToSceneSync(RRScene scene, LoadingScreen.HintType hintType = LoadingScreen.HintType.Random, bool doGameplayInit = false, Action onSceneLoaded = null)
 	{
-		string name = scene.GetName();
-		GoToSceneSync(name, hintType, doGameplayInit, onSceneLoaded);
+		GoToSceneSync(scene.GetName(), hintType, doGameplayInit, onSceneLoaded);
 	}
 
 	public void GoToSceneSync(string sceneName, LoadingScreen.HintType hintType = LoadingScreen.HintType.Random, bool doGameplayInit = false, Action onSceneLoaded = null)
@@ -1060,8 +1059,7 @@ public class Overseer : SessionManagerBase<Overseer>
 
 	public void GoToSceneAsync(RRScene scene, LoadingScreen.HintType hintType = LoadingScreen.HintType.Random, bool doGameplayInit = false, Action onSceneLoaded = null)
 	{
-		string name = scene.GetName();
-		GoToSceneAsync(name, hintType, doGameplayInit, onSceneLoaded);
+		GoToSceneAsync(scene.GetName(), hintType, doGameplayInit, onSceneLoaded);
 	}
 
 	public void GoToSceneAsync(string sceneName, LoadingScreen.HintType hintType = LoadingScreen.HintType.Random, bool doGameplayInit = false, Action onSceneLoaded = null)
@@ -1311,8 +1309,7 @@ public class Overseer : SessionManagerBase<Overseer>
 
 	public AsyncOperation StartAsyncLoadOperation(RRScene scene)
 	{
-		string name = scene.GetName();
-		return StartAsyncLoadOperation(name);
+		return StartAsyncLoadOperation(scene.GetName());
 	}
 
 	public AsyncOperation StartAsyncLoadOperation(string sceneName)

@@ -165,12 +165,11 @@ public class PipebombAndC4CountDownAndFuse : MonoBehaviour
 			RRPlayer player = GameMode.Current.Player;
 			Vector3 counttxtPos = countdown3dText.transform.position;
 
-			RRPlayer p = player;
-			float sqrDist = (p.rrCamera.transform.position - counttxtPos).sqrMagnitude;
+			float sqrDist = (player.rrCamera.transform.position - counttxtPos).sqrMagnitude;
 			if(sqrDist < closestPlayerDistanceHere)
 			{
 				closestPlayerDistanceHere = sqrDist;
-				closestPlayerHereForFacingCamtoward = p.rrCamera.transform;
+				closestPlayerHereForFacingCamtoward = player.rrCamera.transform;
 			}
 		}
 		else

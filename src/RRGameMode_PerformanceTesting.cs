@@ -246,8 +246,7 @@ public class RRGameMode_PerformanceTesting : GameMode
             CurrentMission = null;
 
             _targetScene = SceneExtensions.GameplayScenes[currentSceneIndex];
-            RRScene targetScene = _targetScene;
-            Manager<Overseer>.Instance.GoToSceneSync(targetScene, LoadingScreen.HintType.Random, true, new Action(EnterGameplayFromMissionSelect));
+            Manager<Overseer>.Instance.GoToSceneSync(_targetScene, LoadingScreen.HintType.Random, true, new Action(EnterGameplayFromMissionSelect));
         }
         else
         {
@@ -260,8 +259,7 @@ public class RRGameMode_PerformanceTesting : GameMode
             // mission; otherwise nothing loads here.
             if (isCurrentScene == false || hasMissionBeenLoadedInScene == true)
             {
-                RRScene targetScene = _targetScene;
-                Manager<Overseer>.Instance.GoToSceneSync(targetScene, LoadingScreen.HintType.Random, true, new Action(EnterGameplayFromMissionSelect));
+                Manager<Overseer>.Instance.GoToSceneSync(_targetScene, LoadingScreen.HintType.Random, true, new Action(EnterGameplayFromMissionSelect));
             }
         }
     }

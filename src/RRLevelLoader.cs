@@ -30,8 +30,7 @@ public class ShopData
 	/// </summary>
 	public string ToString()
 	{
-		string str = string.Format("ID={0},ProductId={1}",ID,ProductId);
-		return str;
+		return string.Format("ID={0},ProductId={1}",ID,ProductId);
 	}
 	
 }
@@ -44,8 +43,7 @@ public class MonsterData
 	
 	public string ToString()
 	{
-		string str = string.Format("MapID={0},ID={1}",MapID,ID);
-		return str;
+		return string.Format("MapID={0},ID={1}",MapID,ID);
 	}
 }
 
@@ -68,12 +66,10 @@ public class LevelData
 	public string ProcessName()
 	{
 		// Always appends "_TEST" to the level name.
-		var name = Name + "_TEST";
-		return name;
+		return Name + "_TEST";
 	}
 	public string ToString()
 	{
-		string str = string.Format("Level={0},Name={1} GameMode={2}",Level,Name,Mode);
-		return str;
+		return string.Format("Level={0},Name={1} GameMode={2}",Level,Name,Mode);
 	}
 }
