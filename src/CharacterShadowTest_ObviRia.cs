@@ -125,7 +125,7 @@ static string projectorMatNoFallOffString =
 	public Transform mShowProjectorTrans;  
 	public LayerMask shadowCasterLayer = (LayerMask) 0 ;  
 	public LayerMask shadowReceiverLayer = (LayerMask)(-1) ;  
-	private float num = 2.5f;
+	private float shadowOrthographicSize = 2.5f;
 
 	public Transform parentTransform;  
 	public Shader mShowShader;  
@@ -195,7 +195,7 @@ static string projectorMatNoFallOffString =
 		mShowShader = shadowMaterial.shader;
 
 		// setup shadow camera  
-		mShadowCamera  = gameObject.AddComponent<Camera>() as Camera;  
+		mShadowCamera  = gameObject.AddComponent<Camera>();  
 		mShadowCamera.clearFlags = CameraClearFlags.SolidColor;  
 		mShadowCamera.backgroundColor = Color.white;  
 		mShadowCamera.cullingMask = shadowCasterLayer.value;  
@@ -220,7 +220,7 @@ static string projectorMatNoFallOffString =
 		projectorMaterial.SetTexture("_ShadowTex", mShadowmap);  
 		if (falloffTex != null)
 			projectorMaterial.SetTexture("_FalloffTex", falloffTex);  
-		mShowProjector = gameObject.AddComponent<Projector>() as Projector;  
+		mShowProjector = gameObject.AddComponent<Projector>();  
 		mShowProjector.orthographic = true;  
 		// Casters were removed from the receiver mask in OnEnable, so the projected shadow never
 		// lands on the character that casts it.
@@ -239,17 +239,17 @@ static string projectorMatNoFallOffString =
 			mShowProjectorTrans.rotation = lightTrans.rotation;  
 		  
 		// setup orthographic size  
-		mShadowCamera.orthographicSize = num;  
+		mShadowCamera.orthographicSize = shadowOrthographicSize;  
 		// A negative near plane also captures casters behind the camera position, since the camera
 		// sits at the player's centre.
-		mShadowCamera.nearClipPlane = -num;  
-		mShadowCamera.farClipPlane = num;  
+		mShadowCamera.nearClipPlane = -shadowOrthographicSize;  
+		mShadowCamera.farClipPlane = shadowOrthographicSize;  
 
 
-		mShowProjector.orthoGraphicSize = num;  
-		// With num 2.5 and castingDistance 10 the projector reaches from -0.5 to 9.5 along the
+		mShowProjector.orthoGraphicSize = shadowOrthographicSize;  
+		// With shadowOrthographicSize 2.5 and castingDistance 10 the projector reaches from -0.5 to 9.5 along the
 		// light direction.
-		mShowProjector.nearClipPlane = -num *0.2f;  
+		mShowProjector.nearClipPlane = -shadowOrthographicSize *0.2f;  
 		mShowProjector.farClipPlane = mShowProjector.nearClipPlane + castingDistance;  
 		  
 		// send shadow lightness to shadow shader  

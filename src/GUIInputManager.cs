@@ -444,7 +444,7 @@ public class GUIInputManager : SessionManagerBase<GUIInputManager> {
 		mouseHitCache = Physics.RaycastAll(mouseRay, maxDistance, mask);
 		int hitCount = mouseHitCache.Length;
 
-		int lowestRaycastDepth = int.MinValue;
+		int highestRaycastDepth = int.MinValue;
 		for (int i = 0; i < hitCount; i++) {
 			Collider collider = mouseHitCache[i].collider;
 			UIWidget widget = collider.GetComponent<UIWidget>();
@@ -470,8 +470,8 @@ public class GUIInputManager : SessionManagerBase<GUIInputManager> {
 			int raycastDepth = NGUITools.CalculateRaycastDepth(collider.gameObject);
 			// The hit with the highest NGUI raycast depth wins, so the front-most visible widget
 			// is the one hovered.
-			if (raycastDepth > lowestRaycastDepth && UICamera.IsVisible(mouseHitCache[i].point, collider.gameObject)) {
-				lowestRaycastDepth = raycastDepth;
+			if (raycastDepth > highestRaycastDepth && UICamera.IsVisible(mouseHitCache[i].point, collider.gameObject)) {
+				highestRaycastDepth = raycastDepth;
 
 				m.hoveredInteractable = interactable;
 				m.hoveredCollider = collider;
@@ -482,7 +482,7 @@ public class GUIInputManager : SessionManagerBase<GUIInputManager> {
 	private static void HandleMouseInput(SelectionState s) {
 		MouseState m = s.mouseState;
 		bool mouseButtonIsHeld = Input.GetMouseButton(0);
-		bool mouseButtonOver = Input.GetMouseButtonDown(0);
+		bool mouseButtonDown = Input.GetMouseButtonDown(0);
 		bool noLongerHoldingMouseButton = Input.GetMouseButtonUp(0);
 
 		if (mouseButtonIsHeld) {
@@ -544,7 +544,7 @@ public class GUIInputManager : SessionManagerBase<GUIInputManager> {
 			// then well past 0.35 s.
 			m.lastSelectionChangeTime = 0.0f;
 		}
-		if (mouseButtonOver) {
+		if (mouseButtonDown) {
 			m.pressedInteractable = m.hoveredInteractable;
 			m.pressedCollider = m.hoveredCollider;
 			m.pressPosition = m.position;

@@ -130,12 +130,12 @@ public class GUIInteractable : MonoBehaviour
         
         UIButtonScale[] nguiButtonScales = this.GetComponentsInChildren<UIButtonScale>(true);
 
-        for (int i2 = 0; i2 < nguiButtonScales.Length; i2++)
+        for (int i = 0; i < nguiButtonScales.Length; i++)
         {
-            GameObject obj2 = nguiButtonScales[i2].gameObject;
-            if (!this.statefulObjects.Contains(obj2))
+            GameObject obj = nguiButtonScales[i].gameObject;
+            if (!this.statefulObjects.Contains(obj))
             {
-                this.statefulObjects.Add(obj2);
+                this.statefulObjects.Add(obj);
             }
         }
 
@@ -277,27 +277,27 @@ public class GUIInteractable : MonoBehaviour
             this.nguiButtons[i].enabled = this.AllowInteraction;
         }
 
-        for (int i2 = 0; i2 < this.playerStates.Length; i2++)
+        for (int i = 0; i < this.playerStates.Length; i++)
         {
-            if (this.playerStates[i2].isPressed && !this.AllowPress(i2))
+            if (this.playerStates[i].isPressed && !this.AllowPress(i))
             {
-                this.Press(false, i2, false);
+                this.Press(false, i, false);
             }
         }
 
-        for (int i3 = 0; i3 < this.playerStates.Length; i3++)
+        for (int i = 0; i < this.playerStates.Length; i++)
         {
-            if (this.playerStates[i3].isSelected && !this.AllowSelection(i3))
+            if (this.playerStates[i].isSelected && !this.AllowSelection(i))
             {
-                this.Select(false, i3);
+                this.Select(false, i);
             }
         }
 
         bool shouldBeDisabled = (!this.IsSelectable && !this.IsPressable && !this.IsClickable) || !this.IsInteractive;
 
-        for (int i4 = 0; i4 < this.guiStatefulObjects.Length; i4++)
+        for (int i = 0; i < this.guiStatefulObjects.Length; i++)
         {
-            this.guiStatefulObjects[i4].GoToState(shouldBeDisabled ? GUIState.Disabled : GUIState.Normal);
+            this.guiStatefulObjects[i].GoToState(shouldBeDisabled ? GUIState.Disabled : GUIState.Normal);
         }
         
         this.UpdateNGUIButtonState();
@@ -332,9 +332,9 @@ public class GUIInteractable : MonoBehaviour
             this.statefulObjects[i].SendMessage("OnSelect", isSelected, SendMessageOptions.DontRequireReceiver);
         }
 
-        for (int i2 = 0; i2 < this.guiStatefulObjects.Length; i2++)
+        for (int i = 0; i < this.guiStatefulObjects.Length; i++)
         {
-            this.guiStatefulObjects[i2].GoToState(isSelected ? GUIState.Selected : GUIState.Normal);
+            this.guiStatefulObjects[i].GoToState(isSelected ? GUIState.Selected : GUIState.Normal);
         }
 
         this.UpdateNGUIButtonState();
@@ -369,9 +369,9 @@ public class GUIInteractable : MonoBehaviour
             }
 
             GUIState foundStatefulGUIState = isPressed ? GUIState.Pressed : (this.playerStates[playerIndex].isSelected ? GUIState.Selected : GUIState.Normal);
-            for (int i2 = 0; i2 < this.guiStatefulObjects.Length; i2++)
+            for (int i = 0; i < this.guiStatefulObjects.Length; i++)
             {
-                this.guiStatefulObjects[i2].GoToState(foundStatefulGUIState);
+                this.guiStatefulObjects[i].GoToState(foundStatefulGUIState);
             }
 
             this.UpdateNGUIButtonState();
@@ -497,9 +497,9 @@ public class GUIInteractable : MonoBehaviour
         }
         else
         {
-            for (int i2 = 0; i2 < this.nguiButtons.Length; i2++)
+            for (int i = 0; i < this.nguiButtons.Length; i++)
             {
-                this.nguiButtons[i2].SetState(UIButtonColor.State.Normal, false);
+                this.nguiButtons[i].SetState(UIButtonColor.State.Normal, false);
             }
         }
     }

@@ -97,19 +97,19 @@ public class GUIScrollView : MonoBehaviour
         int gridTopY = Mathf.FloorToInt(0.5f * (clipBoundsHeight - grid.cellHeight) + clipBoundsYOffset);
         grid.transform.SetLocalY(gridTopY);
 
-        float kontentHeight = (float)scrollViewItems.Count * grid.cellHeight;
+        float contentHeight = (float)scrollViewItems.Count * grid.cellHeight;
         float clipHeight = scrollPanel.finalClipRegion.w;
 
         // Content shorter than the panel is treated as exactly one panel high, so the thumb never
         // grows taller than the track.
-        if (kontentHeight < clipHeight)
+        if (contentHeight < clipHeight)
         {
-            kontentHeight = clipHeight;
+            contentHeight = clipHeight;
         }
 
         // The thumb height is the visible fraction of the content; a 400 high panel over 1000 of
         // content gives a thumb of 160.
-        scrollbarThumbSprite.height = Mathf.RoundToInt(clipHeight * clipHeight / kontentHeight);
+        scrollbarThumbSprite.height = Mathf.RoundToInt(clipHeight * clipHeight / contentHeight);
 
         // Clearing the current index makes the first ScrollToItem call always recompute the scroll
         // and thumb.
@@ -188,14 +188,14 @@ public class GUIScrollView : MonoBehaviour
 
         // hide list items that are no longer visible
         float lowerVisibleBorder = scrollPosition - visibilityBuffer;
-        float upperIndexLimit = lowerVisibleBorder / grid.cellHeight;
-        int toFirstVisibleScrollViewItemIndex = Mathf.Max(Mathf.FloorToInt(upperIndexLimit), 0);
+        float lowerIndexLimit = lowerVisibleBorder / grid.cellHeight;
+        int firstVisibleScrollViewItemIndex = Mathf.Max(Mathf.FloorToInt(lowerIndexLimit), 0);
 
-        float upperVisibleBorder = (scrollPosition + clipHeight + visibilityBuffer) / grid.cellHeight;
-        int lowerIndexLimit = Mathf.Min(Mathf.CeilToInt(upperVisibleBorder), numberOfItems - 1);
+        float upperIndexLimit = (scrollPosition + clipHeight + visibilityBuffer) / grid.cellHeight;
+        int lastVisibleScrollViewItemIndex = Mathf.Min(Mathf.CeilToInt(upperIndexLimit), numberOfItems - 1);
 		
 		//Loop must increment from lowest number (first visible item) to highest number (last visible item)
-        for (int i = 0; i < toFirstVisibleScrollViewItemIndex; ++i)
+        for (int i = 0; i < firstVisibleScrollViewItemIndex; ++i)
         {
             // Items out of view are made non-interactive unless they opt out of culling; a
             // selected item keeps cullWhenNotVisible false.
@@ -203,13 +203,13 @@ public class GUIScrollView : MonoBehaviour
         }
 		
 		//Loop must increment from lowest number (first visible item) to highest number (last visible item)
-        for (int i = toFirstVisibleScrollViewItemIndex; i <= lowerIndexLimit; ++i)
+        for (int i = firstVisibleScrollViewItemIndex; i <= lastVisibleScrollViewItemIndex; ++i)
         {
             scrollViewItems[i].SetInteractive(true);
         }
 		
 		//Loop must increment from lowest number (first visible item) to highest number (last visible item)
-        for (int i = lowerIndexLimit + 1; i < numberOfItems; ++i)
+        for (int i = lastVisibleScrollViewItemIndex + 1; i < numberOfItems; ++i)
         {
             scrollViewItems[i].SetInteractive(!scrollViewItems[i].cullWhenNotVisible);
         }

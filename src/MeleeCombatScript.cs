@@ -247,7 +247,7 @@ public class MeleeCombatScript : MonoBehaviour {
 				(otherColliderThatWasHit.GetComponent<TAGRiderBodyArea>() == null && otherColliderThatWasHit.GetComponent<TAGRiderHeadArea>() == null))
 					return;
 			
-			bool tmp = RRGeneralCombatController.AttemptToDamageTarget(otherColliderThatWasHit, currentMeleeWeapon);
+			bool attackHardCountered = RRGeneralCombatController.AttemptToDamageTarget(otherColliderThatWasHit, currentMeleeWeapon);
 			// The tracker is recorded only after damage was attempted, so rejected hits do not
 			// block a later valid collider of the same rider.
 			healthTrackerScriptsAlreadyOnCurrentWeaponSwing.Add(otherColliderHPCollisionScript.RRHealthTracker);
@@ -271,7 +271,7 @@ public class MeleeCombatScript : MonoBehaviour {
 					var cam = AssociatedActor.AssociatedPlayer.rrCamera.CameraShake;
 					cam.DoShakeSimple(5, Vector3.one, 0.1f, 67.3f, 0.4f);
 					// The impact pause only plays when AttemptToDamageTarget returns false.
-					if(!tmp)
+					if(!attackHardCountered)
 						Manager<ImpactEffectsManager>.Instance.DoImpactPause(0.1f, 0.04f);
 
 					// Only non-crit player hits add 20 critical attack points and raise

@@ -54,8 +54,8 @@ public class PlayerRaytraceGunWeaponCombatController : PlayerRayTraceProjectileW
 		// Rolls the weapon so its up vector is perpendicular to the aim direction and world up,
 		// keeping its forward.
 		Vector3 dir = currentTarget == null ? associatedPlayer.actor.RRBike.transform.forward : (currentTargetTransform.position - transform.position).normalized;
-		Vector3 randomVec = -Vector3.Cross(dir, Vector3.up);
-		weapon.PhysicalWeapon.transform.rotation = Quaternion.LookRotation(weapon.PhysicalWeapon.transform.forward, randomVec);
+		Vector3 weaponUp = -Vector3.Cross(dir, Vector3.up);
+		weapon.PhysicalWeapon.transform.rotation = Quaternion.LookRotation(weapon.PhysicalWeapon.transform.forward, weaponUp);
 	}
 
 	protected override void OnDisable ()

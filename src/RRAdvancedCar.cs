@@ -330,9 +330,9 @@ public class RRAdvancedCar : Participant
                 int smallestPlayerRoadNode = int.MaxValue;
                 int largestPlayerRoadNode = 0;
 
-                RRPlayer playerActors = GameMode.Current.Player;
+                RRPlayer player = GameMode.Current.Player;
                 
-                    int pNextNode = playerActors.actor.RRRoadPosition.NextNodeIndex;
+                    int pNextNode = player.actor.RRRoadPosition.NextNodeIndex;
 
                     if (pNextNode < smallestPlayerRoadNode)
                     {

@@ -625,11 +625,11 @@ public class RRAdvancedCarAIController : RRCarAIController
 			
 			if( carHit != null )
 			{
-                RRCarAIController carCar = carHit.AIController;
+                RRCarAIController carHitAIController = carHit.AIController;
                 // A car holding its own lane is ignored unless we are within its lane band.
-                if ( carCar.amIDrivingInMyLane && !CheckIfWeAreCloseToTheLaneOfObstructingVehicle(carCar) )  return;
+                if ( carHitAIController.amIDrivingInMyLane && !CheckIfWeAreCloseToTheLaneOfObstructingVehicle(carHitAIController) )  return;
 
-				differenceOfHorizontalDirectionOfCarAndBiker = -transform.InverseTransformDirection( carCar.AssociatedCar.CarRigidbody.velocity ).x;
+				differenceOfHorizontalDirectionOfCarAndBiker = -transform.InverseTransformDirection( carHitAIController.AssociatedCar.CarRigidbody.velocity ).x;
 				isHorizontalDifferenceComparisonCarToCar = true;
 			}
 			else

@@ -1400,19 +1400,19 @@ public class RRCar : MonoBehaviour
       this.emissiveTimer = 0f;
       // Renderer.materials returns per-renderer instances, so the emission change affects only
       // this car.
-      Material[] sharedMaterials = this.carMeshGameObject.GetComponent<Renderer>().materials;
+      Material[] materials = this.carMeshGameObject.GetComponent<Renderer>().materials;
       if (this.flipflop)
       {
-        for (int i = 0; i < sharedMaterials.Length; i++)
+        for (int i = 0; i < materials.Length; i++)
         {
-          sharedMaterials[i].SetColor("_EmissionColor", Color.white * this.emissiveLightMin);
+          materials[i].SetColor("_EmissionColor", Color.white * this.emissiveLightMin);
         }
       }
       else
       {
-        for (int i = 0; i < sharedMaterials.Length; i++)
+        for (int i = 0; i < materials.Length; i++)
         {
-          sharedMaterials[i].SetColor("_EmissionColor", Color.white * this.emissiveLightMax);
+          materials[i].SetColor("_EmissionColor", Color.white * this.emissiveLightMax);
         }
       }
       this.flipflop = !this.flipflop;

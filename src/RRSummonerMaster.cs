@@ -327,9 +327,9 @@ public class RRSummonerMaster : MonoBehaviour
 				                             -9000f,
 				                             ( index + 2 ) * UnityEngine.Random.Range( 100, 600 ) );
                 
-				GameObject gameObject = (GameObject) Instantiate(slot.vehicleToSpawn.gameObject, newPos, transform.rotation);
-				gameObject.transform.parent = this.transform;
-				Participant spawnedObject = gameObject.GetComponent<Participant>();
+				GameObject spawnedGameObject = Instantiate(slot.vehicleToSpawn.gameObject, newPos, transform.rotation);
+				spawnedGameObject.transform.parent = this.transform;
+				Participant spawnedObject = spawnedGameObject.GetComponent<Participant>();
 
 				// If we have a reference to the mission, then we have to adjust the configuration on the spawned object.
 				if (escapeMission && !escapeMission.isBossMission)
@@ -387,8 +387,8 @@ public class RRSummonerMaster : MonoBehaviour
 		{
 			var slot = StaticPlacedObjects[i];
 
-			GameObject gameObject = (GameObject)Instantiate(slot.vehicleToSpawn.gameObject, slot.roadPlacement.worldPlacement.position, slot.roadPlacement.worldPlacement.rotation);
-			Participant spawnedObject = gameObject.GetComponent<Participant>();
+			GameObject spawnedGameObject = Instantiate(slot.vehicleToSpawn.gameObject, slot.roadPlacement.worldPlacement.position, slot.roadPlacement.worldPlacement.rotation);
+			Participant spawnedObject = spawnedGameObject.GetComponent<Participant>();
 
 			spawnedObject.InitializeParticipant();
 		    spawnedObject.InitializeParticipantForScene(); // should call RRInitialize on all actors, etc

@@ -60,11 +60,11 @@ public class RoadSegement : MonoBehaviour, IResetable
         markerPositionsEx.Add(markerPositions[n - 1] + tangentIn * 10);
 
         var roadNodes = new List<RoadNode>(3000);
-        var layerMask = LayerMask.NameToLayer("Collider_Road");
+        var roadLayer = LayerMask.NameToLayer("Collider_Road");
         var prevLocation2d = new Vector2(markerPositionsEx[0].x, markerPositionsEx[0].z);
-        var unitGrounded = 0;
+        var snappingFailures = 0;
         var pathLength = 0f;
-        RoadNode? node = null;
+        RoadNode? previousNode = null;
 
         // Each loop step covers one spline span between two real points, sampled 100 times.
         for (int i = 1; i < markerPositionsEx.Count - 2; i++)
@@ -72,11 +72,11 @@ public class RoadSegement : MonoBehaviour, IResetable
             for (int j = 0; j < 100; j++)
             {
                 float t = (float)j / 100;
-                RoadNode n2 = new RoadNode();
-                n2.isOnMainRoad = isMainRoad;
+                RoadNode currentNode = new RoadNode();
+                currentNode.isOnMainRoad = isMainRoad;
 
                 // 目标点位置
-                n2.position = AstarSplines.CatmullRom(markerPositionsEx[i - 1], markerPositionsEx[i], markerPositionsEx[i + 1], markerPositionsEx[i + 2], t);
+                currentNode.position = AstarSplines.CatmullRom(markerPositionsEx[i - 1], markerPositionsEx[i], markerPositionsEx[i + 1], markerPositionsEx[i + 2], t);
 
                 if (raycastHits == null)
                 {
@@ -84,34 +84,34 @@ public class RoadSegement : MonoBehaviour, IResetable
                 }
 
                 // 以该点为中心射线俯视
-                raycastHits = Physics.RaycastAll(new Ray(n2.position + Vector3.up * 10, Vector3.down), 20, 1 << layerMask);
+                raycastHits = Physics.RaycastAll(new Ray(currentNode.position + Vector3.up * 10, Vector3.down), 20, 1 << roadLayer);
 
-                var hasHit = raycastHits.Length;
+                var hitCount = raycastHits.Length;
                 var isFloating = true;
 
-                n2.normal = Vector3.up;
+                currentNode.normal = Vector3.up;
 
-                if (hasHit > 0)
+                if (hitCount > 0)
                 {
                     isFloating = false;
                     var minIdx = 0;
                     var minDist = float.MaxValue;
 
-                    for (var k = 0; k < hasHit; k++)
+                    for (var k = 0; k < hitCount; k++)
                     {
-                        var hitDistance = (raycastHits[k].point - n2.position).sqrMagnitude;
+                        var hitDistance = (raycastHits[k].point - currentNode.position).sqrMagnitude;
                         if (hitDistance < minDist)
                         {
                             minDist = hitDistance;
                             minIdx = k;
-                            n2.normal = raycastHits[k].normal;
+                            currentNode.normal = raycastHits[k].normal;
                         }
                     }
 
-                    n2.position = raycastHits[minIdx].point;
+                    currentNode.position = raycastHits[minIdx].point;
                 }
 
-                var location2d = new Vector2(n2.position.x, n2.position.z);
+                var location2d = new Vector2(currentNode.position.x, currentNode.position.z);
 
                 // Samples closer than 5 units in XZ to the last kept one are dropped, which sets
                 // the node spacing.
@@ -121,34 +121,34 @@ public class RoadSegement : MonoBehaviour, IResetable
 
                     if (isFloating)
                     {
-                        unitGrounded++;
+                        snappingFailures++;
                     }
 
                     // A node is held back until the next one is found, so its direction can point
                     // toward its successor.
-                    if (node != null)
+                    if (previousNode != null)
                     {
-                        RoadNode value = (RoadNode)node;
-                        value.direction = (n2.position - value.position).normalized;
+                        RoadNode value = (RoadNode)previousNode;
+                        value.direction = (currentNode.position - value.position).normalized;
                         roadNodes.Add(value);
-                        node = null;
+                        previousNode = null;
                     }
 
                     if (roadNodes.Count > 0)
                     {
-                        pathLength += (n2.position - roadNodes[roadNodes.Count - 1].position).magnitude;
+                        pathLength += (currentNode.position - roadNodes[roadNodes.Count - 1].position).magnitude;
                     }
 
-                    n2.index = roadNodes.Count;
-                    n2.distanceFromStart = pathLength;
-                    node = n2;
+                    currentNode.index = roadNodes.Count;
+                    currentNode.distanceFromStart = pathLength;
+                    previousNode = currentNode;
                 }
             }
         }
 
-        if (node != null)
+        if (previousNode != null)
         {
-            RoadNode value = (RoadNode)node;
+            RoadNode value = (RoadNode)previousNode;
             // The last node has no successor and takes its direction from its predecessor; a lone
             // node faces forward.
             value.direction = roadNodes.Count > 0 ? (value.position - roadNodes[roadNodes.Count - 1].position).normalized : Vector3.forward;
@@ -158,9 +158,9 @@ public class RoadSegement : MonoBehaviour, IResetable
         nodes = roadNodes.ToArray();
 
         // Warns when more than 30% of the kept nodes failed to snap to the road.
-        if ((float)unitGrounded / roadNodes.Count > 0.3f)
+        if ((float)snappingFailures / roadNodes.Count > 0.3f)
         {
-            Debuger.LogWarning(string.Format("Failed to snap {0} of {1} nodes. Ensure the layer mask is set and the markers aren't floating too far from the geometry.\nRoad: '{2}', LayerMask: '{3}'.", unitGrounded, roadNodes.Count, name, LayerMask.LayerToName(layerMask)));
+            Debuger.LogWarning(string.Format("Failed to snap {0} of {1} nodes. Ensure the layer mask is set and the markers aren't floating too far from the geometry.\nRoad: '{2}', LayerMask: '{3}'.", snappingFailures, roadNodes.Count, name, LayerMask.LayerToName(roadLayer)));
         }
 
         if (roadNodes.Count < 2)
