@@ -44,8 +44,8 @@ public class RRAdvancedCarRunOverTargetAIController : RRCarAIController
 	{
 		this.roadData = Manager<SceneManager>.Instance.mainRoad;
 		this.AssociatedCar.isAnAdvancedCar = true;
-		RRRunOverPlayerCar component = this.AssociatedCar.GetComponent<RRRunOverPlayerCar>();
-		if (component)
+		RRRunOverPlayerCar runOverPlayerCar = this.AssociatedCar.GetComponent<RRRunOverPlayerCar>();
+		if (runOverPlayerCar)
 		{
 			this.throttle = this.AssociatedCar.GetComponent<RRRunOverPlayerCar>().maxSpeedPercentage;
 		}
@@ -63,10 +63,10 @@ public class RRAdvancedCarRunOverTargetAIController : RRCarAIController
 
 	private void RunOverPlayerCarBehavior()
 	{
-		Vector3 vector = this.targetToRunOverTransform.InverseTransformPoint(this.AssociatedCar.Transform.position);
+		Vector3 carPositionRelativeToBike = this.targetToRunOverTransform.InverseTransformPoint(this.AssociatedCar.Transform.position);
 		// 90000 is 300 squared, so a warp needs the car more than 300 units from the bike, at
 		// least 6 seconds since the last warp, and the car off-screen.
-		if (Time.time > RRAdvancedCarRunOverTargetAIController.momentOfMostRecentWarpBack + 6f && vector.sqrMagnitude > 90000f && RRUtility.IsPointNotOnCamera_Simple(this.AssociatedCar.Transform.position))
+		if (Time.time > RRAdvancedCarRunOverTargetAIController.momentOfMostRecentWarpBack + MinTimeBetweenWarpBacks && carPositionRelativeToBike.sqrMagnitude > 90000f && RRUtility.IsPointNotOnCamera_Simple(this.AssociatedCar.Transform.position))
 		{
 			RRAdvancedCarRunOverTargetAIController.momentOfMostRecentWarpBack = Time.time;
 			this.WarpCarInFrontOfAllPlayers();
@@ -78,43 +78,43 @@ public class RRAdvancedCarRunOverTargetAIController : RRCarAIController
 		}
 		// The car's position in the bike's local space has negative z once the car is behind the
 		// bike, so the chase ends and the car coasts.
-		if (vector.z < 0f)
+		if (carPositionRelativeToBike.z < 0f)
 		{
 			this.AssociatedCar.steer = 0f;
 			this.AssociatedCar.throttle = 0f;
 			return;
 		}
 		this.AssociatedCar.throttle = this.throttle;
-		Vector3 vector2 = this.AssociatedCar.Transform.InverseTransformPoint(this.targetToRunOverTransform.position);
+		Vector3 targetPositionRelativeToCar = this.AssociatedCar.Transform.InverseTransformPoint(this.targetToRunOverTransform.position);
 		// Target is less than one unit ahead or behind the car: steer fully one way rather than
 		// using a sideways offset.
-		if (vector2.z < 1f)
+		if (targetPositionRelativeToCar.z < 1f)
 		{
-			this.AssociatedCar.steer = 0.65f;
+			this.AssociatedCar.steer = SteeringAbilityMultiplier;
 		}
 		else
 		{
 			// Clamps the bike's local x offset to -1..1 before scaling, so an offset of 3 steers
 			// 0.65 and -0.4 steers -0.26.
-			this.AssociatedCar.steer = Mathf.Min(Mathf.Max(vector2.x, -1f), 1f) * 0.65f;
+			this.AssociatedCar.steer = Mathf.Min(Mathf.Max(targetPositionRelativeToCar.x, -1f), 1f) * SteeringAbilityMultiplier;
 		}
 	}
 
 	private void WarpCarInFrontOfAllPlayers()
 	{
-		int num = 0;
-		float num2 = 0f;
+		int playerNextNodeIndex = 0;
+		float playerSpeed = 0f;
 		RRPlayer player = GameMode.Current.Player;
-		num = player.actor.RRRoadPosition.NextNodeIndex;
-		num2 = Mathf.Clamp(player.actor.RRBike.ForwardSpeed, 1f, 100f);
+		playerNextNodeIndex = player.actor.RRRoadPosition.NextNodeIndex;
+		playerSpeed = Mathf.Clamp(player.actor.RRBike.ForwardSpeed, 1f, 100f);
 		Debug.Log(" advance car run over: here may be wrong");
 		RoadNode[] nodes = Manager<SceneManager>.Instance.mainRoad.nodes;
 		// At speed 50 this is next node + 62 + 10; the clamp keeps the index from 6 to length - 2.
-		int index = Mathf.Clamp(num + 62 + Mathf.CeilToInt((float)20 * num2 * 0.01f), 6, nodes.Length - 2);
+		int index = Mathf.Clamp(playerNextNodeIndex + RoadNodesAheadOfFarthestPlayerToWarpCar + Mathf.CeilToInt((float)20 * playerSpeed * 0.01f), 6, nodes.Length - 2);
 		Vector3 position = nodes[index].position;
-		Vector3 vector = this.TargetToRunOverTransform.position - position;
+		Vector3 directionToTarget = this.TargetToRunOverTransform.position - position;
 		this.AssociatedCar.Transform.position = position;
 		// Faces the car back toward the bike, upright along the node's normal.
-		this.AssociatedCar.Transform.rotation = Quaternion.LookRotation(vector, nodes[index].normal);
+		this.AssociatedCar.Transform.rotation = Quaternion.LookRotation(directionToTarget, nodes[index].normal);
 	}
 }

@@ -55,7 +55,7 @@ public class CombatTests : IDisposable
 	private static void Tap(Button button)
 	{
 		Press(button, EventTriggerType.PointerDown);
-		Boot.Run(1f / 60f);
+		Boot.Run(Boot.Step);
 		Press(button, EventTriggerType.PointerUp);
 	}
 
@@ -324,7 +324,7 @@ public class CombatTests : IDisposable
 
 		// The rider's swing lands on the player's body.
 		enemy.RRActorController.AttackLeft_PressAndRelease();
-		Boot.Run(1f / 60f);
+		Boot.Run(Boot.Step);
 		enemy.RiderAnim.gameObject.SendMessage("OnWeaponSwingStart");
 		enemy.RiderAnim.gameObject.SendMessage("OnWeaponSwingLeftColliderEnable");
 		enemyAxe.leftSideMeleeCollider.gameObject.SendMessage("OnTriggerEnter", body);
