@@ -266,8 +266,8 @@ public class AIDrivingSpeedCalculator {
 
     /// <summary>
     /// Aims for the target's speed plus a distance term scaled by the in-front or behind factor,
-    /// then clamps the result to the magnet speed range. The sign set at 452 is overwritten at 455,
-    /// so the sign comes only from the factors. When the target is a player going no faster than
+    /// then clamps the result to the magnet speed range. The ±1 sign set first is overwritten by the
+    /// factor, so the sign comes only from the factors. When the target is a player going no faster than
     /// MinimumSpeedOfTargetToMagnet, nothing is changed.
     /// </summary>
     private void ModifySpeedToGetNearMagnetingTarget(Participant target, bool isTargetBikeInFrontOfUs, float distanceBetweenBikesRelativeToRoadVertical) {

@@ -219,20 +219,19 @@ public class WeaponSelector : MonoBehaviour
             return;
         }
 
-        // The flag is inverted relative to its name: it becomes true only when no slot is null
-        // (inventory full), and a full inventory returns early after an optional refill, so
-        // AcquireNewWeapon runs only while at least one slot is empty.
-        bool hasSpaceInWeaponInventory = true;
+        // The flag stays true only when no slot is null, and a full inventory returns early after
+        // an optional refill, so AcquireNewWeapon runs only while at least one slot is empty.
+        bool isWeaponInventoryFull = true;
 
         for (int i = 0; i < allWeaponsInInventory.Length; i++)
         {
             if(allWeaponsInInventory[i] == null)
             {
-                hasSpaceInWeaponInventory = false;
+                isWeaponInventoryFull = false;
             }
         }
 
-        if (hasSpaceInWeaponInventory)
+        if (isWeaponInventoryFull)
         {
             if(associatedActor.IsPlayer && IsWeaponInInventory(newWeaponPrefabAcquired))
             {
