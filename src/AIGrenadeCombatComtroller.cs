@@ -62,16 +62,13 @@ public class AIGrenadeCombatComtroller : AICombatControllerBase {
         // Squared distance, so it is compared with squared ranges and no square root is taken.
         float sqrMagnitude = (targetTransform.position - associatedActor.VehicleTransform.position).sqrMagnitude;
         // Throws only between 15 units and maxThrowRange from the player. The wait after the last
-        // throw is MinTimeBetweenThrow plus WarmingTime. Nothing is thrown once FireRound reaches
-        // zero.
-        if (targetTransform != null && sqrMagnitude <= ThrowableWeapon.maxThrowRange * ThrowableWeapon.maxThrowRange && sqrMagnitude >= 15 * 15 && Time.time > momentOfLastThrow + ThrowableWeapon.MinTimeBetweenThrow + ThrowableWeapon.WarmingTime && FireRound > 0) {
+        // throw is MinTimeBetweenThrow plus WarmingTime. Nothing is thrown, and no round is used,
+        // once FireRound reaches zero or while the rider is stunned.
+        if (targetTransform != null && sqrMagnitude <= ThrowableWeapon.maxThrowRange * ThrowableWeapon.maxThrowRange && sqrMagnitude >= 15 * 15 && Time.time > momentOfLastThrow + ThrowableWeapon.MinTimeBetweenThrow + ThrowableWeapon.WarmingTime && FireRound > 0
+                && associatedActor.currentCapabilityState == Actor.CapabilityState.NORMAL) {
             // This should be called from the ride anim script, just after the "grenade in hand" animation, so we have some windup.
 
-            float momentBeforeAttempt = momentOfLastThrow;
             AttemptToThrowGrenade(targetTransform);
-            if (momentOfLastThrow == momentBeforeAttempt) {
-                return;
-            }
             FireRound--;
             // The completion event is raised once, fireCompleteDelay seconds after the last round.
             if (FireRound == 0 && fireCompleteEvent != null) {

@@ -72,8 +72,8 @@ public class AILandmineCombatController : AICombatControllerBase {
     }
 
     public void AttemptToThrowGrenade(Transform target) {
-        // Unlike grenades, there is no state check. The distance and cooldown tests in Update are
-        // the only gating.
+        // Unlike grenades, there is no state check. The distance, cooldown and capability tests in
+        // Update are the only gating.
         if (associatedActor.currentCapabilityState != Actor.CapabilityState.NORMAL) {
             return;
         }
