@@ -1166,16 +1166,11 @@ public class Overseer : SessionManagerBase<Overseer>
 		{
 			onSceneLoaded();
 		}
-		numSceneLoadCoroutines--;
 		// Dequeue only after the whole transition, callback included, has finished, so requests
 		// queued meanwhile wait their turn. The early yield breaks above after a failed
 		// InitializeForScene or InitializeForGameplay remove this entry through
 		// EndFailedTransition, unless an abort already cleared the queue.
-		loadingQueue.Dequeue();
-		if (loadingQueue.Count >= 1)
-		{
-			LoadNextTransition();
-		}
+		EndTransition();
 	}
 
 	private IEnumerator TransitionToSceneAsyncCoroutine(string sceneName, LoadingScreen.HintType hintType, bool doGameplayInit, Action onSceneLoaded = null)
@@ -1285,6 +1280,12 @@ public class Overseer : SessionManagerBase<Overseer>
 		}
 		// Same ordering as the sync path: the head entry is removed only once the transition is
 		// complete. The early exits after failed initialization remove it through EndFailedTransition.
+		EndTransition();
+	}
+
+	/// <summary>Ends the transition at the queue's head and starts the next queued one.</summary>
+	private void EndTransition()
+	{
 		numSceneLoadCoroutines--;
 		loadingQueue.Dequeue();
 		if (loadingQueue.Count >= 1)
@@ -1298,12 +1299,7 @@ public class Overseer : SessionManagerBase<Overseer>
 		// After an abort the queue was already cleared and another transition may be running.
 		if (loadingQueue.Count > 0 && loadingQueue.Peek() == transition)
 		{
-			numSceneLoadCoroutines--;
-			loadingQueue.Dequeue();
-			if (loadingQueue.Count >= 1)
-			{
-				LoadNextTransition();
-			}
+			EndTransition();
 		}
 	}
 
