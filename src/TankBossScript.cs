@@ -123,7 +123,6 @@ public class TankBossScript : MonoBehaviour
 		
 		// This also stops pending missile launches and delay timers, so their volley is dropped.
 		StopAllCoroutines();
-		pendingMissileLaunches = 0;
 		TeardownTankMissile();
 	}
 #endregion Public
