@@ -768,12 +768,7 @@ public class RiderAnimScript : MonoBehaviour
     public void OnAttachStickyStart()
     {
         // As in OnDropBombAnim, a missing selected weapon or missing C4 component is ignored.
-        WeaponBase currentWeapon = AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected;
-        if (currentWeapon == null)
-        {
-            return;
-        }
-        PlayerC4CombatController playerC4bomb = currentWeapon.GetComponent<PlayerC4CombatController>();
+        PlayerC4CombatController playerC4bomb = SelectedC4Bomb();
         if (playerC4bomb == null)
         {
             return;
@@ -784,18 +779,20 @@ public class RiderAnimScript : MonoBehaviour
 
     public void OnAttachStickyEnd()
     {
-        WeaponBase currentWeapon = AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected;
-        if (currentWeapon == null)
-        {
-            return;
-        }
-        PlayerC4CombatController playerC4bomb = currentWeapon.GetComponent<PlayerC4CombatController>();
+        PlayerC4CombatController playerC4bomb = SelectedC4Bomb();
         if (playerC4bomb == null)
         {
             return;
         }
 
         playerC4bomb.DisableStickyBombCollider();
+    }
+
+    /// <summary>The selected weapon's C4 controller, or null with no weapon selected or no C4 on it.</summary>
+    private PlayerC4CombatController SelectedC4Bomb()
+    {
+        WeaponBase currentWeapon = AssociatedActor.UnchangingElements.myWeaponSelectScript.currentWeaponSelected;
+        return currentWeapon == null ? null : currentWeapon.GetComponent<PlayerC4CombatController>();
     }
 
     public void OnHandMadeContactWithStowedPhysicalWeapon()
