@@ -90,7 +90,6 @@ public class ActorController : MonoBehaviour {
 
     /// <summary>
     /// Deactuates first if needed, so the component is disabled before its references are cleared.
-    /// The Overseer event handlers are not unsubscribed here.
     /// </summary>
     public void TeardownController() {
         if (!IsControllerInitialized) {
@@ -106,6 +105,12 @@ public class ActorController : MonoBehaviour {
             inputProvider.Teardown();            
         }
         
+        Overseer.GameplayModeStartingAction -= GameplayModeStartingHandler;
+        Overseer.GameplayModeEndingAction -= GameplayModeEndingHandler;
+        Overseer.RRDeactuatingGameplayAction -= DeactuatingGameplayHandler;
+        Overseer.RRActuatingGameplayAction -= ActuatingGameplayHandler;
+        suspendInputCounter = 0;
+
         inputProvider = null;
         AssociatedActor = null;
         IsControllerInitialized = false;

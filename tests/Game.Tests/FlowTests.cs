@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -61,6 +62,9 @@ public class FlowTests : IDisposable
 		Assert.NotSame(mission, GameMode.Current.CurrentMission);
 		Assert.Equal(1, GameMode.Current.CurrentMission.ID);
 		Assert.Equal(1f, Time.timeScale);
+		// The first run's riders were torn down, and their controllers no longer hear the Overseer.
+		var starting = (Action)typeof(Overseer).GetField(nameof(Overseer.GameplayModeStartingAction), BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Assert.All(starting.GetInvocationList(), handler => Assert.True(!(handler.Target is ActorController controller) || controller.IsControllerInitialized));
 	}
 
 	[Fact]
