@@ -61,10 +61,10 @@ public class RoadPlacement
             return false;
         }
 
-        // Falls back to the scene's main road when no road was assigned, whatever roadGUID says.
+        // With no road assigned, the road is looked up by roadGUID.
         if (targetRoad == null)
         {
-            targetRoad = Manager<SceneManager>.Instance.mainRoad;
+            targetRoad = Manager<SceneManager>.Instance.GetRoad(roadGUID);
 
             if (targetRoad == null)
             {
